@@ -7,6 +7,7 @@ using UnityEngine.Events;
 using BitStrap;
 using System.Linq;
 using DG.Tweening;
+using MEC;
 
 [Serializable]
 public class ProjectileEvent : UnityEvent<ProjectileController> { }

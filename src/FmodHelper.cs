@@ -244,6 +244,10 @@ public class FmodHelper : MonoBehaviour
 
     private void StopAllActorEvents()
     {
+        ActorState.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        ChargingState.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        foreach (EventInstanceProjectile e in ProjectileStates)
+            e.myEventInstance.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
     }
 }
 

@@ -114,6 +114,11 @@ public class LevelSerializer : MonoBehaviour
         Invoke("LevelReadyToShow", 0.001f);
     }
 
+    public void LevelReadyToShow()
+    {
+        GameManager.instance.StartGame();
+    }
+
 
 /// <summary>
 /// Combines the static meshes from all tilesystems into a single mesh

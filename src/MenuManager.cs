@@ -187,7 +187,7 @@ public sealed class MenuManager : MonoBehaviour {
       CameraManager.instance.cameraManager.DOKill();
       CameraManager.instance.cameraManager.DOMove(CameraPosGoToPlay.transform.position, 1f).SetEase(Ease.OutQuad);
       CameraManager.instance.cameraManager.DORotate(CameraPosGoToPlay.transform.rotation.eulerAngles, 0.8f).SetEase(Ease.OutQuad);
-      FaderManager.get.SetColor(Color.white);
+      FaderManager.get.SetColor(Color.white, FaderManager.get.faderImg.color.a);
     }
     
     FMODManager.instance.PlayGameplayMusic();

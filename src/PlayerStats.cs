@@ -123,7 +123,7 @@ public sealed class PlayerStats : MonoBehaviour {
 	/// </summary>
 	Vector3 lastPositionChecked;
 	public void Update () {
-		if (GameManager.instance != null && GameManager.instance.gameState == GameManager.GameState.Playing) {
+		if (GameManager.instance != null && GameManager.instance.gameState == GameState.Running) {
 			if (myPlayerController != null && myPlayerController.actorState == ActorState.Alive) {
 				if (Get.IntervalElapsedSince(lastCheckedDistance,0.3f)) {
 					lastCheckedDistance = Time.time;

@@ -123,7 +123,7 @@ public class RoomTileSystems : MonoBehaviour
 		// RoomName must have at least one character. It becomes the serializer's mapName before
 		// saving.
 		s.mapName = RoomName;
-		s.SerializeMapToJson(noneAsEmpty: false, main: this);
+		s.SerializeMapToJson(false, true, this);
 	}
 
 	private bool NameIsEmpty()

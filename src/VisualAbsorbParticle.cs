@@ -65,7 +65,7 @@ public sealed class VisualAbsorbParticle : MonoBehaviour {
 
     public void Disappear()
     {
-
+        gameObject.Recycle();
     }
 
 

@@ -1,0 +1,200 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// The typed commands of the host: time, the player's buttons and axes, the mouse, clicks and
+/// typing on named objects, the screen's texts, and in the editor scene the inspector's fields and
+/// buttons.
+/// </summary>
+public class Commands
+{
+    readonly TextWriter output;
+    readonly bool editor;
+
+    public Commands(TextWriter output, bool editor)
+    {
+        this.output = output;
+        this.editor = editor;
+        EngineHost.Reset();
+        Application.isEditor = editor;
+        if (editor) Scene.BuildEditor();
+        else Scene.BuildGame();
+        EngineHost.Frame();
+    }
+
+    /// <summary>
+    /// Runs one command; false once the program should end.
+    /// </summary>
+    public bool Execute(string line)
+    {
+        string[] words = line.Trim().Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return true;
+        try
+        {
+            switch (words[0])
+            {
+                case "wait": EngineHost.Run(Number(words[1])); break;
+                case "press": Player.SetButton(words[1], true); EngineHost.Frame(); Player.SetButton(words[1], false); break;
+                case "hold": Player.SetButton(words[1], true); EngineHost.Run(Number(words[2])); Player.SetButton(words[1], false); break;
+                case "axis": Player.SetAxis(words[1], Number(words[2])); break;
+                case "mouse": Input.SetMousePosition(new Vector3(Number(words[1]), Number(words[2]), 0)); break;
+                case "mousedown": Input.SetMouseButton((int)Number(words[1]), true); break;
+                case "mouseup": Input.SetMouseButton((int)Number(words[1]), false); break;
+                case "click": Click(Find(words[1])); break;
+                case "hover": Hover(Find(words[1])); break;
+                case "type": Type(Find(words[1]), words.Length > 2 ? words[2] : string.Empty); break;
+                case "show": output.Write(Screen()); break;
+                case "set" when editor: SetField(Find(words[1]), words[2]); break;
+                case "call" when editor: Call(Find(words[1]), words[2]); break;
+                case "quit": Application.Quit(); return false;
+                default: output.WriteLine("unknown command: " + words[0]); break;
+            }
+        }
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+        {
+            output.WriteLine("? " + line.Trim() + ": " + e.Message);
+        }
+        return !EngineHost.QuitRequested;
+    }
+
+    static Rewired.Player Player { get { return Rewired.ReInput.players.GetPlayer(0); } }
+
+    static float Number(string word)
+    {
+        return float.Parse(word, CultureInfo.InvariantCulture);
+    }
+
+    static GameObject Find(string name)
+    {
+        GameObject found = GameObject.Find(name);
+        if (found == null) throw new ArgumentException("no active object named " + name);
+        return found;
+    }
+
+    static void Click(GameObject target)
+    {
+        IPointerClickHandler[] handlers = target.GetComponents<IPointerClickHandler>();
+        foreach (IPointerClickHandler handler in handlers) handler.OnPointerClick(new PointerEventData(EventSystem.current));
+        UnityEngine.UI.Button button = target.GetComponent<UnityEngine.UI.Button>();
+        if (handlers.Length == 0 && button != null) button.onClick.Invoke();
+    }
+
+    static void Hover(GameObject target)
+    {
+        foreach (IPointerEnterHandler handler in target.GetComponents<IPointerEnterHandler>())
+            handler.OnPointerEnter(new PointerEventData(EventSystem.current));
+    }
+
+    static void Type(GameObject target, string text)
+    {
+        TMPro.TMP_InputField field = target.GetComponent<TMPro.TMP_InputField>();
+        if (field != null)
+        {
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+            return;
+        }
+        UnityEngine.UI.InputField uiField = target.GetComponent<UnityEngine.UI.InputField>();
+        if (uiField == null) throw new ArgumentException(target.name + " takes no typing");
+        uiField.text = text;
+        uiField.onEndEdit.Invoke(text);
+    }
+
+    /// <summary>
+    /// The screen: each visible text, each active menu's selection, and one line of game state.
+    /// </summary>
+    public static string Screen()
+    {
+        StringWriter screen = new StringWriter();
+        foreach (Component label in UnityEngine.Object.FindObjectsOfType<Component>())
+        {
+            string text = label is TMPro.TextMeshProUGUI pro ? pro.text : label is UnityEngine.UI.Text ui ? ui.text : null;
+            if (string.IsNullOrEmpty(text) || !((Behaviour)label).enabled || !Visible(label.transform)) continue;
+            screen.WriteLine(label.name + ": " + text.Replace(Environment.NewLine, " | "));
+        }
+        foreach (MenuController menu in UnityEngine.Object.FindObjectsOfType<MenuController>())
+        {
+            if (menu.active && menu.currentSelected != null)
+                screen.WriteLine("menu " + menu.name + " > " + menu.currentSelected.name);
+        }
+        screen.WriteLine(StateLine());
+        return screen.ToString();
+    }
+
+    static bool Visible(Transform transform)
+    {
+        for (Transform t = transform; t != null; t = t.parent)
+        {
+            CanvasGroup group = t.GetComponent<CanvasGroup>();
+            if (group != null && group.alpha < 0.01f) return false;
+        }
+        return true;
+    }
+
+    static string StateLine()
+    {
+        GameManager game = UnityEngine.Object.FindObjectOfType<GameManager>();
+        string line = "state " + (game != null ? game.gameState.ToString() : "-") + ", level " + (game != null ? game.levelsPassed : 0);
+        if (PlayerController.Players.Count > 0)
+        {
+            PlayerController player = PlayerController.Players[0];
+            Vector3 p = player.transform.position;
+            line += string.Format(CultureInfo.InvariantCulture, ", player ({0:0.0}, {1:0.0}, {2:0.0}) health {3}", p.x, p.y, p.z, player.actorHealth != null ? player.actorHealth.CurrentHealth : 0);
+        }
+        int enemies = game != null ? game.CurrentEnemies.Count(e => e != null && e.gameObject.activeInHierarchy) : 0;
+        int altars = AltarController.Altars.Count(a => a != null && a.gameObject.activeInHierarchy);
+        int done = AltarController.Altars.Count(a => a != null && a.gameObject.activeInHierarchy && a.IsCompleted);
+        return line + ", enemies " + enemies + ", altars " + done + "/" + altars + " complete";
+    }
+
+    /// <summary>
+    /// Sets a field of the first component of the object that has it: text, a number, or a resource
+    /// path for an asset.
+    /// </summary>
+    static void SetField(GameObject target, string fieldAndValue)
+    {
+        string[] parts = fieldAndValue.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+        string value = parts.Length > 1 ? parts[1] : string.Empty;
+        foreach (Component component in target.GetComponents<Component>())
+        {
+            FieldInfo field = FindField(component.GetType(), parts[0]);
+            if (field == null) continue;
+            object converted = typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)
+                ? Resources.Load(value)
+                : Convert.ChangeType(value, field.FieldType, CultureInfo.InvariantCulture);
+            field.SetValue(component, converted);
+            return;
+        }
+        throw new ArgumentException(target.name + " has no field " + parts[0]);
+    }
+
+    static FieldInfo FindField(Type type, string name)
+    {
+        for (; type != null; type = type.BaseType)
+        {
+            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (field != null) return field;
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Presses an [Inspector] method's button.
+    /// </summary>
+    static void Call(GameObject target, string method)
+    {
+        foreach (Component component in target.GetComponents<Component>())
+        {
+            MethodInfo info = component.GetType().GetMethod(method.Trim(), BindingFlags.Instance | BindingFlags.Public, null, System.Type.EmptyTypes, null);
+            if (info == null || info.GetCustomAttribute<EasyEditor.InspectorAttribute>() == null) continue;
+            info.Invoke(component, null);
+            return;
+        }
+        throw new ArgumentException(target.name + " has no inspector button " + method);
+    }
+}

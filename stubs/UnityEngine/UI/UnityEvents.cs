@@ -1,0 +1,151 @@
+// Stand-in for Unity's engine (UnityEngine.Events): events that call their runtime listeners in order.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+
+    [Serializable]
+    public class UnityEvent
+    {
+        [NonSerialized]
+        List<UnityAction> listeners;
+
+        List<UnityAction> Listeners
+        {
+            get { return listeners ?? (listeners = new List<UnityAction>()); }
+        }
+
+        public void AddListener(UnityAction call)
+        {
+            Listeners.Add(call);
+        }
+
+        public void RemoveListener(UnityAction call)
+        {
+            Listeners.RemoveAll(l => l.Equals(call));
+        }
+
+        public void RemoveAllListeners()
+        {
+            Listeners.Clear();
+        }
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in Listeners.ToArray())
+            {
+                call();
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0>
+    {
+        [NonSerialized]
+        List<UnityAction<T0>> listeners;
+
+        List<UnityAction<T0>> Listeners
+        {
+            get { return listeners ?? (listeners = new List<UnityAction<T0>>()); }
+        }
+
+        public void AddListener(UnityAction<T0> call)
+        {
+            Listeners.Add(call);
+        }
+
+        public void RemoveListener(UnityAction<T0> call)
+        {
+            Listeners.RemoveAll(l => l.Equals(call));
+        }
+
+        public void RemoveAllListeners()
+        {
+            Listeners.Clear();
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in Listeners.ToArray())
+            {
+                call(arg0);
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1>
+    {
+        [NonSerialized]
+        List<UnityAction<T0, T1>> listeners;
+
+        List<UnityAction<T0, T1>> Listeners
+        {
+            get { return listeners ?? (listeners = new List<UnityAction<T0, T1>>()); }
+        }
+
+        public void AddListener(UnityAction<T0, T1> call)
+        {
+            Listeners.Add(call);
+        }
+
+        public void RemoveListener(UnityAction<T0, T1> call)
+        {
+            Listeners.RemoveAll(l => l.Equals(call));
+        }
+
+        public void RemoveAllListeners()
+        {
+            Listeners.Clear();
+        }
+
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            foreach (UnityAction<T0, T1> call in Listeners.ToArray())
+            {
+                call(arg0, arg1);
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2>
+    {
+        [NonSerialized]
+        List<UnityAction<T0, T1, T2>> listeners;
+
+        List<UnityAction<T0, T1, T2>> Listeners
+        {
+            get { return listeners ?? (listeners = new List<UnityAction<T0, T1, T2>>()); }
+        }
+
+        public void AddListener(UnityAction<T0, T1, T2> call)
+        {
+            Listeners.Add(call);
+        }
+
+        public void RemoveListener(UnityAction<T0, T1, T2> call)
+        {
+            Listeners.RemoveAll(l => l.Equals(call));
+        }
+
+        public void RemoveAllListeners()
+        {
+            Listeners.Clear();
+        }
+
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
+        {
+            foreach (UnityAction<T0, T1, T2> call in Listeners.ToArray())
+            {
+                call(arg0, arg1, arg2);
+            }
+        }
+    }
+}

@@ -58,6 +58,7 @@ public class FaderManager : MonoBehaviour {
     public CanvasGroup loadingCG;
 
     public void DoLoading(bool status, float loadingDelay = 0.5f) {
+        loadingCG.DOKill();
         loadingCG.alpha = 0;
         if (status) {
             LoadingBar.fillAmount = 0;

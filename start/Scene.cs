@@ -30,7 +30,9 @@ public static partial class Scene
         MainCanvas canvas = Root("MainCanvas").AddComponent<MainCanvas>();
         canvas.gameplayCanvas = Child("GameplayCanvas", canvas.gameObject).AddComponent<CanvasGroup>();
         canvas.gameplayCanvas.alpha = 0;
-        Menus(Root("MenuManager").AddComponent<MenuManager>(), camera);
+        MenuManager menus = Root("MenuManager").AddComponent<MenuManager>();
+        Menus(menus, camera);
+        Level(menus, game, resources);
         foreach (GameObject root in roots) if (root != prefabs) root.SetActive(true);
     }
 
@@ -153,6 +155,93 @@ public static partial class Scene
         menus.CustomizeMenuController = Panel("CustomizeMenu", canvas, menus, menus.CameraPosToOptions);
         menus.CreditsMenuController = Panel("CreditsMenu", canvas, menus, menus.CameraPosToOptions);
         Label("CreditsText", menus.CreditsMenuController.gameObject, "{CREDITSTEXT}");
+    }
+
+    public const int FloorLayer = 10, WallLayer = 11;
+
+    /// <summary>
+    /// The level: the generator and its settings (easiest first), the room with its style's tile
+    /// prefabs, the serializer that starts the game once the room is built, and the player.
+    /// </summary>
+    static void Level(MenuManager menus, GameManager game, ResourcesManager resources)
+    {
+        LayerMask.SetLayerName(FloorLayer, "Floor");
+        LayerMask.SetLayerName(WallLayer, "Walls");
+        GameObject level = Child("Level", menus.GameplayScene);
+        menus.levelSerializar = level.AddComponent<LevelSerializer>();
+        menus.celularAutomata = game.celularAutomata = level.AddComponent<CelularAutomata>();
+        game.celularAutomataSettings.Add(new CelularAutomataSettings { MaxWidth = 30, MaxHeight = 30, WallPct = 45, MaxAltars = 1, maxRandomSpawn = 2 });
+        game.celularAutomataSettings.Add(new CelularAutomataSettings { MaxWidth = 40, MaxHeight = 40, WallPct = 45, MaxAltars = 2, maxRandomSpawn = 4 });
+        game.celularAutomataSettings.Add(new CelularAutomataSettings { MaxWidth = 50, MaxHeight = 50, WallPct = 47, MaxAltars = 3, maxRandomSpawn = 6 });
+
+        RoomTileSystems room = menus.roomTileSystems = menus.levelSerializar.TempRoomSystems = level.AddComponent<RoomTileSystems>();
+        room.style.FloorTile = new[] { Tile("FloorTile", false) };
+        room.style.StraightWallTile = new[] { Tile("StraightWallTile", true) };
+        room.style.CurvedInsideTile = new[] { Tile("CurvedInsideTile", true) };
+        room.style.CurvedOutsideTile = new[] { Tile("CurvedOutsideTile", true) };
+        room.style.ColumnWallTile = new[] { Tile("ColumnWallTile", true) };
+        room.style.FilledSpaceTile = new[] { Tile("FilledSpaceTile", true) };
+        SpawnableTile standingLight = Tile("StandingLight", true);
+        standingLight.light = Child("Light", standingLight.gameObject).AddComponent<Light>().gameObject;
+        room.style.StandingLight = new[] { standingLight };
+        room.style.Spawnpoint = Tile("Spawnpoint", false, typeof(SpawnPoint));
+        room.style.EnemySpawner = Tile("EnemySpawnerTile", false, typeof(EnemySpawner));
+        room.style.SpawnDoorTile = Tile("SpawnDoorTile", true);
+        room.style.DoorTile = Tile("DoorTile", true);
+        room.style.AltarTile = Tile("AltarTile", false);
+
+        resources.playerPrefab = Player();
+    }
+
+    /// <summary>
+    /// A tile prefab: a wall fills its 2 by 2 cell to head height on the wall layer, a floor is a
+    /// thin slab on the floor layer.
+    /// </summary>
+    static SpawnableTile Tile(string name, bool wall, params System.Type[] components)
+    {
+        GameObject tile = Child(name, prefabs);
+        tile.layer = wall ? WallLayer : FloorLayer;
+        BoxCollider box = tile.AddComponent<BoxCollider>();
+        box.size = wall ? new Vector3(2, 3, 2) : new Vector3(2, 0.2f, 2);
+        box.center = wall ? new Vector3(0, 1.5f, 0) : new Vector3(0, -0.1f, 0);
+        tile.AddComponent<MeshRenderer>();
+        foreach (System.Type component in components) tile.AddComponent(component);
+        return tile.AddComponent<SpawnableTile>();
+    }
+
+    static PlayerController Player()
+    {
+        GameObject player = Child("Player", prefabs);
+        BoxCollider body = player.AddComponent<BoxCollider>();
+        body.size = new Vector3(0.7f, 1.6f, 0.7f);
+        body.center = new Vector3(0, 0.8f, 0);
+        player.AddComponent<SkinnedMeshRenderer>();
+        PlayerController controller = player.AddComponent<PlayerController>();
+        player.AddComponent<PlayerInput>();
+        player.AddComponent<ActorMovement>().wallMask = 1 << WallLayer;
+        player.AddComponent<ActorHealth>();
+        player.AddComponent<AnimatorHelper>();
+        ActorGun gun = player.AddComponent<ActorGun>();
+        gun.baseCooldown = 0.25f;
+        gun.projectilePrefab = Projectile("PlayerProjectile");
+        FmodHelper sounds = player.AddComponent<FmodHelper>();
+        sounds.SpawnEvent = "event:/Player/Spawn";
+        sounds.HurtEvent = "event:/Player/Hurt";
+        sounds.DeathEvent = "event:/Player/Death";
+        sounds.DashStartedEvent = "event:/Player/Dash";
+        sounds.ReleaseAttackEvent = "event:/Player/Shoot";
+        sounds.ProjectileHitActorEvent = "event:/Projectile/HitActor";
+        sounds.ProjectileHitWallEvent = "event:/Projectile/HitWall";
+        return controller;
+    }
+
+    static ProjectileController Projectile(string name)
+    {
+        GameObject projectile = Child(name, prefabs);
+        projectile.AddComponent<MeshRenderer>();
+        ProjectileController controller = projectile.AddComponent<ProjectileController>();
+        controller.wallMask = 1 << WallLayer;
+        return controller;
     }
 
     static MenuController Menu(string name, GameObject parent, Transform cameraPosition, MenuController parentMenu)

@@ -1,0 +1,41 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Job 3: the player moves past the stick's dead zone until a wall stops it, shoots and dashes.
+public class PlayerTests
+{
+    [Fact]
+    public void PlayerMovesStopsAtWallsShootsAndDashes()
+    {
+        Commands game = PlayTests.StartedGame(new StringWriter());
+        Transform player = PlayerController.Players[0].transform;
+
+        Vector3 start = player.position;
+        game.Execute("axis Horizontal 0.2");
+        game.Execute("wait 1");
+        Assert.Equal(start, player.position);
+
+        game.Execute("axis Horizontal 1");
+        game.Execute("wait 0.5");
+        Assert.InRange(player.position.x - start.x, 1.5f, 3f);
+        game.Execute("wait 20");
+        float stopped = player.position.x;
+        game.Execute("wait 1");
+        Assert.Equal(stopped, player.position.x);
+        Assert.True(Physics.Raycast(player.position + Vector3.up * 0.6f, Vector3.right, 1f, 1 << Scene.WallLayer));
+        game.Execute("axis Horizontal 0");
+
+        game.Execute("hold Attack 1");
+        Assert.InRange((int)PlayerStats.myPlayerStats.shotsFired, 2, 5);
+        game.Execute("wait 1");
+        Assert.Equal((int)PlayerStats.myPlayerStats.shotsFired, (int)PlayerStats.myPlayerStats.shotsMissed);
+
+        game.Execute("axis Horizontal -1");
+        game.Execute("wait 0.1");
+        Vector3 beforeDash = player.position;
+        game.Execute("press Dash");
+        game.Execute("wait 0.3");
+        Assert.True(Vector3.Distance(beforeDash, player.position) > 2.5f);
+    }
+}

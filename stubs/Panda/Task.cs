@@ -1,51 +1,27 @@
-// Working replacement for Panda BT (Panda): the state of one task node, seen by the [Task] member it calls.
+// Working replacement for Panda BT (Panda): the [Task] attribute and the state of the task being ticked.
+using System;
+
 namespace Panda
 {
-    internal enum Status
+    /// <summary>A bool method, field or property ends at once; a void method runs until it calls Succeed, Fail or Complete.</summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property)]
+    public class TaskAttribute : Attribute
     {
-        Ready,
-        Running,
-        Succeeded,
-        Failed
     }
 
-    /// <summary>
-    /// One per task leaf of a compiled tree. <see cref="item"/> stays with the node between ticks
-    /// (and across restarts); <see cref="isStarting"/> is true on the first tick after the node
-    /// was (re)started.
-    /// </summary>
+    /// <summary>One per task node: item stays with it; isStarting is true on its first tick after a (re)start.</summary>
     public sealed class Task
     {
-        /// <summary>The task being ticked right now; null outside a tick.</summary>
         public static Task current { get; internal set; }
-
-        /// <summary>No inspector here, so never inspected.</summary>
-        public static bool isInspected
-        {
-            get { return false; }
-        }
-
+        public static bool isInspected => false;
         public bool isStarting { get; internal set; }
-
         public object item { get; set; }
-
         public string debugInfo { get; set; }
 
-        internal Status status = Status.Ready;
+        internal bool? status; // null while running
 
-        public void Succeed()
-        {
-            status = Status.Succeeded;
-        }
-
-        public void Fail()
-        {
-            status = Status.Failed;
-        }
-
-        public void Complete(bool succeed)
-        {
-            status = succeed ? Status.Succeeded : Status.Failed;
-        }
+        public void Succeed() => status = true;
+        public void Fail() => status = false;
+        public void Complete(bool succeed) => status = succeed;
     }
 }

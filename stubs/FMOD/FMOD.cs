@@ -192,32 +192,6 @@ namespace FMOD.Studio
             return FMOD.RESULT.OK;
         }
     }
-
-    /// <summary>A VCA, found by path. Its volume is kept in RuntimeManager.VCAVolumes.</summary>
-    public struct VCA
-    {
-        private readonly string path;
-
-        internal VCA(string path)
-        {
-            this.path = path;
-        }
-
-        public FMOD.RESULT setVolume(float volume)
-        {
-            FMODUnity.RuntimeManager.VCAVolumes[path ?? string.Empty] = volume;
-            return FMOD.RESULT.OK;
-        }
-
-        public FMOD.RESULT getVolume(out float volume)
-        {
-            if (!FMODUnity.RuntimeManager.VCAVolumes.TryGetValue(path ?? string.Empty, out volume))
-            {
-                volume = 1f;
-            }
-            return FMOD.RESULT.OK;
-        }
-    }
 }
 
 namespace FMODUnity
@@ -241,9 +215,6 @@ namespace FMODUnity
         /// <summary>Host: bus volumes set through GetBus(path).setVolume, by path.</summary>
         public static readonly Dictionary<string, float> BusVolumes = new Dictionary<string, float>();
 
-        /// <summary>Host: VCA volumes set through GetVCA(path).setVolume, by path.</summary>
-        public static readonly Dictionary<string, float> VCAVolumes = new Dictionary<string, float>();
-
         static RuntimeManager()
         {
             EngineHost.Resetting += Reset;
@@ -258,7 +229,6 @@ namespace FMODUnity
             Instances.Clear();
             StartedEvents.Clear();
             BusVolumes.Clear();
-            VCAVolumes.Clear();
         }
 
         public static void PlayOneShot(string path, Vector3 position = default(Vector3))
@@ -291,11 +261,6 @@ namespace FMODUnity
         public static Bus GetBus(string path)
         {
             return new Bus(path);
-        }
-
-        public static VCA GetVCA(string path)
-        {
-            return new VCA(path);
         }
 
         internal static void LogStart(string path)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -23,6 +24,7 @@ public static partial class Scene
         ResourcesManager resources = Root("ResourcesManager").AddComponent<ResourcesManager>();
         resources.Languages = new[] { Resources.Load<TextAsset>("Languages/0_English"), Resources.Load<TextAsset>("Languages/1_Espanol") };
         resources.FaderManager = Fader();
+        resources.dialogManager = Dialogs();
         Root("LocalizationManager").AddComponent<LocalizationManager>();
         Sounds(Root("FMODManager").AddComponent<FMODManager>());
         Root("CustomTimeManager").AddComponent<CustomTimeManager>();
@@ -119,6 +121,30 @@ public static partial class Scene
         manager.LoadingBar = Child("LoadingBar", loading).AddComponent<Image>();
         manager.LoadingText = Label("LoadingText", loading, "{LOADING}");
         return fader;
+    }
+
+    /// <summary>
+    /// The dialog prefab: a yes/no panel, an error panel and an exception panel, each with its text
+    /// and its OK or yes button, and the no button.
+    /// </summary>
+    static DialogManager Dialogs()
+    {
+        GameObject dialogs = Child("DialogManager", prefabs);
+        DialogManager manager = dialogs.AddComponent<DialogManager>();
+        manager.canvasGroup = dialogs.AddComponent<CanvasGroup>();
+        manager._yesnoPanel = DialogPanel("YesNoPanel", dialogs, out manager._yesnoText);
+        manager._errorPanel = DialogPanel("ErrorPanel", dialogs, out manager._errorText);
+        manager._exceptionPanel = DialogPanel("ExceptionPanel", dialogs, out manager._exceptionText);
+        manager.yesButtons = new[] { manager._yesnoPanel, manager._errorPanel, manager._exceptionPanel }.Select(panel => Child(panel.name.Replace("Panel", "YesButton"), panel.gameObject).AddComponent<Button>()).ToArray();
+        manager.noButton = Child("NoButton", manager._yesnoPanel.gameObject).AddComponent<Button>();
+        return manager;
+    }
+
+    static CanvasGroup DialogPanel(string name, GameObject parent, out Text text)
+    {
+        GameObject panel = Child(name, parent);
+        text = Child(name + "Text", panel).AddComponent<Text>();
+        return panel.AddComponent<CanvasGroup>();
     }
 
     static void Menus(MenuManager menus, Camera camera)

@@ -35,6 +35,8 @@ public static partial class Scene
         MenuManager menus = Root("MenuManager").AddComponent<MenuManager>();
         Menus(menus, camera);
         Level(menus, game, resources);
+        Enemies(menus.roomTileSystems.style);
+        OptionsAndCustomize(menus, resources);
         foreach (GameObject root in roots) if (root != prefabs) root.SetActive(true);
     }
 
@@ -42,8 +44,14 @@ public static partial class Scene
     {
         roots.Clear();
         CameraRig();
+        EditorScene();
         foreach (GameObject root in roots) root.SetActive(true);
     }
+
+    // Filled by the scene's other parts: the enemies, the options and customize panels, the editor.
+    static partial void Enemies(RoomStyle style);
+    static partial void OptionsAndCustomize(MenuManager menus, ResourcesManager resources);
+    static partial void EditorScene();
 
     static GameObject Root(string name)
     {

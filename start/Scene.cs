@@ -25,6 +25,7 @@ public static partial class Scene
         resources.Languages = new[] { Resources.Load<TextAsset>("Languages/0_English"), Resources.Load<TextAsset>("Languages/1_Espanol") };
         resources.FaderManager = Fader();
         resources.dialogManager = Dialogs();
+        resources.pauseMenu = PauseMenu();
         Root("LocalizationManager").AddComponent<LocalizationManager>();
         Sounds(Root("FMODManager").AddComponent<FMODManager>());
         Root("CustomTimeManager").AddComponent<CustomTimeManager>();
@@ -189,6 +190,54 @@ public static partial class Scene
         menus.CustomizeMenuController = Panel("CustomizeMenu", canvas, menus, menus.CameraPosToOptions);
         menus.CreditsMenuController = Panel("CreditsMenu", canvas, menus, menus.CameraPosToOptions);
         Label("CreditsText", menus.CreditsMenuController.gameObject, "{CREDITSTEXT}");
+        Button(main, "SignOutButton", "{SIGNOUT}", menus.LogOutGameJolt);
+        GameOver(menus, root);
+    }
+
+    /// <summary>
+    /// The game-over scene: the stats and score, the guest name prompt, submit, try again and menu.
+    /// </summary>
+    static void GameOver(MenuManager menus, GameObject root)
+    {
+        GameObject canvas = Child("GameOverCanvas", menus.GameoverScene);
+        Label("StatsLabels", canvas, "{STATSLABELS}");
+        menus.gameOverStatsText = Child("StatsText", canvas).AddComponent<TextMeshProUGUI>();
+        menus.gameOverScoreText = Label("ScoreText", canvas, string.Empty).GetComponent<LocalizationUpdateText>();
+        MenuController menu = menus.GameOverMenuController = Menu("GameOverMenu", canvas, Place("GameOverCameraPos", root, new Vector3(0, 58, -26), new Vector3(40, 0, 0)), null);
+        menus.ButtonGuestScoreSubmit = Button(menu, "SubmitScoreButton", "{SUBMITSCORE}", menus.StartSubmitGuestScore).gameObject;
+        Button(menu, "TryAgainButton", "{TRYAGAIN}", menus.TryAgain);
+        Button(menu, "GameOverMenuButton", "{MENU}", menus.GoMenu);
+
+        menus.WhatNameGuestScore = Child("GuestNamePrompt", canvas);
+        menus.WhatNameGuestScore.SetActive(false);
+        Label("GuestNameQuestion", menus.WhatNameGuestScore, "{WHATNAME}");
+        menus.guestNameInput = Child("GuestNameInput", menus.WhatNameGuestScore).AddComponent<TMP_InputField>();
+        menus.guestNameInput.onEndEdit.AddListener(menus.SetGuestName);
+        menu.inputFieldTMPs = new[] { menus.guestNameInput };
+        Label("SubmitGuestButton", menus.WhatNameGuestScore, "{SUBMIT}").gameObject.AddComponent<Button>().onClick.AddListener(menus.SubmitGuestScore);
+    }
+
+    /// <summary>
+    /// The pause menu prefab: resume and quit to menu.
+    /// </summary>
+    static MenuController PauseMenu()
+    {
+        GameObject pause = Child("PauseMenu", prefabs);
+        pause.AddComponent<CanvasGroup>();
+        MenuController menu = pause.AddComponent<MenuController>();
+        menu.active = true;
+        menu.unselectedColor = Color.white;
+        menu.selectedColor = new Color(1f, 0.72f, 0.29f, 1f);
+        foreach (string name in new[] { "Resume", "QuitToMenu" })
+        {
+            GameObject button = Child(name + "Button", pause, new Vector3(0, -60 * menu.buttons.Count, 0));
+            button.AddComponent<TextMeshProUGUI>().text = "{" + name.ToUpperInvariant() + "}";
+            button.AddComponent<LocalizationUpdateText>();
+            MenuButtonResumePause resume = button.AddComponent<MenuButtonResumePause>();
+            resume.quitToMenu = name == "QuitToMenu";
+            menu.buttons.Add(resume);
+        }
+        return menu;
     }
 
     public const int FloorLayer = 10, WallLayer = 11;

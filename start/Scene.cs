@@ -37,6 +37,8 @@ public static partial class Scene
         Menus(menus, camera);
         Level(menus, game, resources);
         Enemies(menus.roomTileSystems.style);
+        menus.roomTileSystems.style.AltarTile.GetComponent<EnemySpawner>().enemies = menus.roomTileSystems.style.EnemySpawner.GetComponent<EnemySpawner>().enemies;
+        Root("OffScreenIndicator").AddComponent<Greyman.OffScreenIndicator>();
         OptionsAndCustomize(menus, resources);
         foreach (GameObject root in roots) if (root != prefabs) root.SetActive(true);
     }
@@ -270,8 +272,8 @@ public static partial class Scene
         room.style.Spawnpoint = Tile("Spawnpoint", false, typeof(SpawnPoint));
         room.style.EnemySpawner = Tile("EnemySpawnerTile", false, typeof(EnemySpawner));
         room.style.SpawnDoorTile = Tile("SpawnDoorTile", true);
-        room.style.DoorTile = Tile("DoorTile", true);
-        room.style.AltarTile = Tile("AltarTile", false);
+        room.style.DoorTile = Tile("DoorTile", false, typeof(GoalDoor));
+        room.style.AltarTile = Altar();
 
         resources.playerPrefab = Player();
     }
@@ -290,6 +292,28 @@ public static partial class Scene
         tile.AddComponent<MeshRenderer>();
         foreach (System.Type component in components) tile.AddComponent(component);
         return tile.AddComponent<SpawnableTile>();
+    }
+
+    /// <summary>
+    /// The altar tile: it takes the souls of enemies killed near it, with its light, particles, the
+    /// text of souls still wanted, and a spawner for when no enemy is near.
+    /// </summary>
+    static SpawnableTile Altar()
+    {
+        SpawnableTile tile = Tile("AltarTile", false);
+        tile.gameObject.AddComponent<EnemySpawner>().spawnOnLevelStart = false;
+        Child("AltarLight", tile.gameObject, new Vector3(0, 3, 0)).AddComponent<Light>();
+        Child("AltarParticles", tile.gameObject).AddComponent<ParticleSystem>();
+        Label("AltarText", tile.gameObject, "{SACRIFICESOULS}", new Vector3(0, 2, 0));
+        AltarController altar = tile.gameObject.AddComponent<AltarController>();
+        altar.SoulsToComplete = 3;
+        altar.RangeToCount = 10;
+        GameObject soul = Child("SoulParticle", prefabs);
+        soul.AddComponent<ParticleSystem>();
+        soul.AddComponent<VisualAbsorbParticle>();
+        altar.spawnVisualSoulPrefab = soul.transform;
+        altar.CompletedParticlePrefab = Child("AltarCompletedParticle", prefabs).AddComponent<ParticleSystem>().transform;
+        return tile;
     }
 
     static PlayerController Player()

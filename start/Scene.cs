@@ -143,6 +143,7 @@ public static partial class Scene
         GameObject dialogs = Child("DialogManager", prefabs);
         DialogManager manager = dialogs.AddComponent<DialogManager>();
         manager.canvasGroup = dialogs.AddComponent<CanvasGroup>();
+        manager.canvasGroup.alpha = 0;
         manager._yesnoPanel = DialogPanel("YesNoPanel", dialogs, out manager._yesnoText);
         manager._errorPanel = DialogPanel("ErrorPanel", dialogs, out manager._errorText);
         manager._exceptionPanel = DialogPanel("ExceptionPanel", dialogs, out manager._exceptionText);
@@ -155,7 +156,9 @@ public static partial class Scene
     {
         GameObject panel = Child(name, parent);
         text = Child(name + "Text", panel).AddComponent<Text>();
-        return panel.AddComponent<CanvasGroup>();
+        CanvasGroup group = panel.AddComponent<CanvasGroup>();
+        group.alpha = 0;
+        return group;
     }
 
     static void Menus(MenuManager menus, Camera camera)
@@ -174,6 +177,10 @@ public static partial class Scene
         menus.mainMenuCharacter = Child("MenuCharacter", menus.MenuScene).transform;
         menus.mainMenuCharacterRotation = Place("MenuCharacterRotation", root, Vector3.zero, new Vector3(0, 180, 0));
         menus.optionsCharacterRotation = Place("OptionsCharacterRotation", root, Vector3.zero, new Vector3(0, 140, 0));
+        GameObject environment = Child("MenuEnvironment", menus.MenuScene);
+        environment.AddComponent<EnvironmentShaderHelper>();
+        Child("MenuFloor", environment).AddComponent<MeshRenderer>();
+        Child("MenuWall", environment).AddComponent<MeshRenderer>();
         menus.MacLight = Child("MacLight", menus.MenuScene).AddComponent<Light>();
         menus.MacLight.enabled = false;
 

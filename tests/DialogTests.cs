@@ -1,0 +1,69 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Jobs 16 and 18: dialogs with their callbacks, and the environment's material swap.
+public class DialogTests
+{
+    readonly StringWriter output = new StringWriter();
+
+    string Run(Commands game, params string[] lines)
+    {
+        output.GetStringBuilder().Clear();
+        foreach (string line in lines) game.Execute(line);
+        return output.ToString();
+    }
+
+    [Fact]
+    public void DialogsShowTheirMessageAndAnswerThroughTheirCallbacks()
+    {
+        Commands game = new Commands(output, false);
+        Run(game, "wait 4");
+        int yes = 0, no = 0, ok = 0;
+
+        DialogManager.ShowConfirmationDialog("Sure?", () => yes++, () => no++);
+        string screen = Run(game, "wait 0.5", "show", "click CreditsButton", "wait 0.5", "show");
+        Assert.Contains("YesNoPanelText: Sure?", screen);
+        Assert.DoesNotContain("menu CreditsMenu", screen);
+        Run(game, "click YesNoYesButton", "wait 0.5");
+        Assert.Equal(1, yes);
+        Assert.False(DialogManager.inDialog);
+        Assert.Equal(0f, DialogManager.instance.canvasGroup.alpha);
+
+        DialogManager.ShowConfirmationDialog("Really?", () => yes++, () => no++);
+        Run(game, "wait 0.5", "click NoButton");
+        Assert.Equal(new[] { 1, 1 }, new[] { yes, no });
+
+        DialogManager.ShowErrorDialog("Broken", () => ok++);
+        Assert.Contains("ErrorPanelText: Broken", Run(game, "wait 0.5", "show", "click ErrorYesButton"));
+        DialogManager.ShowExceptionDialog("Thrown", () => ok++);
+        Assert.Contains("ExceptionPanelText: Thrown", Run(game, "wait 0.5", "show", "click ExceptionYesButton"));
+        Assert.Equal(2, ok);
+    }
+
+    [Fact]
+    public void EachDialogCallbackRunsOnce()
+    {
+        new Commands(output, false);
+        int yes = 0;
+        DialogManager.ShowConfirmationDialog("Sure?", () => yes++);
+        DialogManager.instance.YesChosen();
+        DialogManager.instance.YesChosen();
+        Assert.Equal(1, yes);
+    }
+
+    [Fact]
+    public void MaterialSwapReachesEveryRendererOnlyAfterStart()
+    {
+        Commands game = new Commands(output, false);
+        game.Execute("wait 1");
+        EnvironmentShaderHelper environment = Object.FindObjectOfType<EnvironmentShaderHelper>();
+        Material stone = new Material((Shader)null);
+        environment.ChangeMaterial(stone);
+        Assert.All(environment.GetComponentsInChildren<Renderer>(), renderer => Assert.Same(stone, renderer.sharedMaterial));
+
+        EnvironmentShaderHelper copy = Object.Instantiate(environment);
+        copy.ChangeMaterial(new Material((Shader)null));
+        Assert.All(copy.GetComponentsInChildren<Renderer>(), renderer => Assert.Same(stone, renderer.sharedMaterial));
+    }
+}

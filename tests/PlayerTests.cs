@@ -38,4 +38,23 @@ public class PlayerTests
         game.Execute("wait 0.3");
         Assert.True(Vector3.Distance(beforeDash, player.position) > 2.5f);
     }
+
+    [Fact]
+    public void MovingTheMouseShowsTheReticleAndTheShotsAimAtIt()
+    {
+        Commands game = PlayTests.StartedGame(new StringWriter());
+        PlayerInput input = (PlayerInput)PlayerController.Players[0].actorInput;
+        game.Execute("mouse 900 500");
+        game.Execute("wait 0.3");
+        game.Execute("mouse 1500 300");
+        game.Execute("wait 0.5");
+        Assert.True(input.reticle.color.a > 0.1f);
+        Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+        Assert.True(Vector3.Distance(ray.GetPoint(-ray.origin.y / ray.direction.y), input.reticle.transform.position) < 0.1f);
+
+        game.Execute("hold Attack 0.5");
+        Vector3 toReticle = input.reticle.transform.position - input.transform.position;
+        toReticle.y = 0;
+        Assert.True(Vector3.Angle(input.transform.forward, toReticle) < 5f);
+    }
 }

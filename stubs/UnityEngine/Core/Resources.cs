@@ -51,7 +51,8 @@ namespace UnityEngine
     {
         private static readonly string[] s_TextExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml", ".fnt" };
         private static readonly Dictionary<string, Object> s_Registered = new Dictionary<string, Object>();
-        private static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+        // Each file loaded, with its write time: a file written again since is read again.
+        private static readonly Dictionary<string, KeyValuePair<DateTime, Object>> s_Loaded = new Dictionary<string, KeyValuePair<DateTime, Object>>();
 
         /// <summary>Host side: Load(path) returns this object (a prefab built in code).</summary>
         public static void Register(string path, Object asset)
@@ -73,15 +74,19 @@ namespace UnityEngine
             {
                 return found;
             }
-            if (s_Loaded.TryGetValue(key, out found) && found)
+            string file = FindFile(key);
+            if (file == null)
             {
-                return found;
+                return null;
             }
-            found = LoadFile(key);
-            if (found != null)
+            DateTime written = File.GetLastWriteTimeUtc(file);
+            KeyValuePair<DateTime, Object> loaded;
+            if (s_Loaded.TryGetValue(key, out loaded) && loaded.Key == written && loaded.Value)
             {
-                s_Loaded[key] = found;
+                return loaded.Value;
             }
+            found = LoadFile(file, Path.GetFileName(key));
+            s_Loaded[key] = new KeyValuePair<DateTime, Object>(written, found);
             return found;
         }
 
@@ -101,25 +106,29 @@ namespace UnityEngine
             return null;
         }
 
-        private static Object LoadFile(string key)
+        /// <summary>The text file or .mat placeholder of that path, or null.</summary>
+        private static string FindFile(string key)
         {
             string basePath = Path.Combine(Application.dataPath, "Resources", key.Replace('/', Path.DirectorySeparatorChar));
-            string name = Path.GetFileName(key);
             foreach (string ext in s_TextExtensions)
             {
-                string file = basePath + ext;
-                if (File.Exists(file))
+                if (File.Exists(basePath + ext))
                 {
-                    return new TextAsset(name, File.ReadAllBytes(file));
+                    return basePath + ext;
                 }
             }
-            if (File.Exists(basePath + ".mat"))
+            return File.Exists(basePath + ".mat") ? basePath + ".mat" : null;
+        }
+
+        private static Object LoadFile(string file, string name)
+        {
+            if (!file.EndsWith(".mat"))
             {
-                Material material = new Material((Shader)null);
-                material.name = name;
-                return material;
+                return new TextAsset(name, File.ReadAllBytes(file));
             }
-            return null;
+            Material material = new Material((Shader)null);
+            material.name = name;
+            return material;
         }
 
         private static string Normalize(string path)

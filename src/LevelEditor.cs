@@ -172,6 +172,7 @@ public class LevelEditor : MonoBehaviour
     /// </summary>
     public void FillWithBrush()
     {
+        SaveUndoCommand();
         for (int i = 0; i < _currentSystem.RowCount; i++)
         {
             for (int j = 0; j < _currentSystem.ColumnCount; j++)
@@ -181,7 +182,6 @@ public class LevelEditor : MonoBehaviour
         }
 
 
-        SaveUndoCommand();
     }
 
     /// <summary>
@@ -190,6 +190,7 @@ public class LevelEditor : MonoBehaviour
     /// </summary>
     public void FillSides()
     {
+        SaveUndoCommand();
 
         for (int i = 0; i < 3; i++)
         {
@@ -223,7 +224,6 @@ public class LevelEditor : MonoBehaviour
             }
         }
 
-        SaveUndoCommand();
     }
 
     void ForceZeroMainCamera()

@@ -45,7 +45,7 @@ public static partial class Scene
         roots.Clear();
         CameraRig();
         EditorScene();
-        foreach (GameObject root in roots) root.SetActive(true);
+        foreach (GameObject root in roots) if (root != prefabs) root.SetActive(true);
     }
 
     // Filled by the scene's other parts: the enemies, the options and customize panels, the editor.

@@ -124,6 +124,7 @@ public sealed class ActorAIHelper : MonoBehaviour
         if (Attacker != null && attackerAC != null)
         {
             shotBy = attackerAC;
+            lastShotTime = Time.time;
 
             // Prioritize Enemy with closest Distance
             if (myEnemy == null)

@@ -67,6 +67,8 @@ public class ProjectileController : MonoBehaviour
 
     public void startShoot(Vector3 dir, float speed)
     {
+        // Shots fly level, whatever the shooter's tilt.
+        dir.y = 0f;
         if (dir.sqrMagnitude < 0.0001f)
         {
             dir = transform.forward;

@@ -9,6 +9,8 @@ public class PlayerTests
     public void PlayerMovesStopsAtWallsShootsAndDashes()
     {
         Commands game = PlayTests.StartedGame(new StringWriter());
+        // No enemy shoots the player on its 20 s walk.
+        foreach (ActorHealth enemy in GameManager.instance.CurrentEnemies) enemy.gameObject.Recycle();
         Transform player = PlayerController.Players[0].transform;
 
         Vector3 start = player.position;

@@ -30,6 +30,7 @@ public class ProjectileController : MonoBehaviour
     [HideInInspector] public UProjectileEvent ProjectileRecycle = new UProjectileEvent();
 
     Vector3 direction;
+    Vector3 tail;
     float shotTime;
     bool flying;
 
@@ -74,6 +75,8 @@ public class ProjectileController : MonoBehaviour
             dir = transform.forward;
         }
         direction = dir.normalized;
+        // The first step is cast from the shooter, so a foe standing closer than the muzzle is hit.
+        tail = Owner != null ? new Vector3(Owner.position.x, transform.position.y, Owner.position.z) : transform.position;
         this.speed = speed;
         shotTime = Time.time;
         flying = true;
@@ -92,8 +95,8 @@ public class ProjectileController : MonoBehaviour
         float step = speed * Time.deltaTime;
         if (step <= 0f) return;
 
-        Vector3 origin = transform.position;
-        float left = step;
+        Vector3 origin = tail;
+        float left = step + Vector3.Distance(tail, transform.position);
         RaycastHit hit;
 
         for (int i = 0; i < 16 && left > 0f; i++)
@@ -128,5 +131,6 @@ public class ProjectileController : MonoBehaviour
         }
 
         transform.position += direction * step;
+        tail = transform.position;
     }
 }

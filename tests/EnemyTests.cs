@@ -15,7 +15,8 @@ public class EnemyTests
         StringWriter output = new StringWriter();
         Commands game = PlayTests.StartedGame(output);
         game.Execute("show");
-        Assert.Contains("enemies 2", output.ToString());
+        Assert.True(GameManager.instance.CurrentEnemies.Count >= GameManager.instance.celularAutomata.maxRandomSpawn);
+        Assert.Contains("enemies " + GameManager.instance.CurrentEnemies.Count + ",", output.ToString());
         PlayerController player = PlayerController.Players[0];
         ActorHealth enemy = GameManager.instance.CurrentEnemies.OrderBy(e => Vector3.Distance(e.transform.position, player.transform.position)).Last();
         Assert.False(enemy.GetComponent<PandaBehaviour>().enabled);

@@ -325,28 +325,38 @@ public static partial class Scene
 
     static PlayerController Player()
     {
-        GameObject player = Child("Player", prefabs);
-        BoxCollider body = player.AddComponent<BoxCollider>();
-        body.size = new Vector3(0.7f, 1.6f, 0.7f);
-        body.center = new Vector3(0, 0.8f, 0);
-        player.AddComponent<SkinnedMeshRenderer>();
+        GameObject player = Actor("Player", 0.25f);
         PlayerController controller = player.AddComponent<PlayerController>();
         player.AddComponent<PlayerInput>();
-        player.AddComponent<ActorMovement>().wallMask = 1 << WallLayer;
-        player.AddComponent<ActorHealth>();
-        player.AddComponent<AnimatorHelper>();
-        ActorGun gun = player.AddComponent<ActorGun>();
-        gun.baseCooldown = 0.25f;
-        gun.projectilePrefab = Projectile("PlayerProjectile");
-        FmodHelper sounds = player.AddComponent<FmodHelper>();
-        sounds.SpawnEvent = "event:/Player/Spawn";
-        sounds.HurtEvent = "event:/Player/Hurt";
-        sounds.DeathEvent = "event:/Player/Death";
-        sounds.DashStartedEvent = "event:/Player/Dash";
-        sounds.ReleaseAttackEvent = "event:/Player/Shoot";
+        return controller;
+    }
+
+    /// <summary>
+    /// An actor prefab: its body, renderer, movement that walls block, health, animator helper, gun
+    /// with its own projectile, and sounds.
+    /// </summary>
+    static GameObject Actor(string name, float cooldown)
+    {
+        GameObject actor = Child(name, prefabs);
+        BoxCollider body = actor.AddComponent<BoxCollider>();
+        body.size = new Vector3(0.7f, 1.6f, 0.7f);
+        body.center = new Vector3(0, 0.8f, 0);
+        actor.AddComponent<SkinnedMeshRenderer>();
+        actor.AddComponent<ActorMovement>().wallMask = 1 << WallLayer;
+        actor.AddComponent<ActorHealth>();
+        actor.AddComponent<AnimatorHelper>();
+        ActorGun gun = actor.AddComponent<ActorGun>();
+        gun.baseCooldown = cooldown;
+        gun.projectilePrefab = Projectile(name + "Projectile");
+        FmodHelper sounds = actor.AddComponent<FmodHelper>();
+        sounds.SpawnEvent = "event:/" + name + "/Spawn";
+        sounds.HurtEvent = "event:/" + name + "/Hurt";
+        sounds.DeathEvent = "event:/" + name + "/Death";
+        sounds.DashStartedEvent = "event:/" + name + "/Dash";
+        sounds.ReleaseAttackEvent = "event:/" + name + "/Shoot";
         sounds.ProjectileHitActorEvent = "event:/Projectile/HitActor";
         sounds.ProjectileHitWallEvent = "event:/Projectile/HitWall";
-        return controller;
+        return actor;
     }
 
     static ProjectileController Projectile(string name)

@@ -20,12 +20,6 @@ public class AltarTests
         enemy.GetComponent<ActorHealth>().TakeDamage(1000, PlayerController.Players[0].transform);
     }
 
-    string Screen(Commands game)
-    {
-        output.GetStringBuilder().Clear();
-        game.Execute("show");
-        return output.ToString();
-    }
 
     [Fact]
     public void KillsNearAnAltarTakeSoulsUntilItIsCompleteAndItSpawnsWhenNoEnemyIsNear()
@@ -39,12 +33,12 @@ public class AltarTests
         KillEnemyAt(altar.transform.position + Vector3.right * (altar.RangeToCount + 1));
         KillEnemyAt(altar.transform.position + Vector3.right);
         game.Execute("wait 0.1");
-        Assert.Contains("AltarText: Sacrifice 2 souls", Screen(game));
+        Assert.Contains("AltarText: Sacrifice 2 souls", Typed.Run(game, output, "show"));
         KillEnemyAt(altar.transform.position + Vector3.right);
         KillEnemyAt(altar.transform.position + Vector3.left);
         game.Execute("wait 1.5");
-        Assert.Contains("AltarText: Altar completed", Screen(game));
-        Assert.Contains("altars 1/1 complete", Screen(game));
+        Assert.Contains("AltarText: Altar completed", Typed.Run(game, output, "show"));
+        Assert.Contains("altars 1/1 complete", Typed.Run(game, output, "show"));
         Assert.Equal(0f, altar.GetComponentInChildren<Light>().intensity);
     }
 

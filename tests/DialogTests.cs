@@ -7,37 +7,31 @@ public class DialogTests
 {
     readonly StringWriter output = new StringWriter();
 
-    string Run(Commands game, params string[] lines)
-    {
-        output.GetStringBuilder().Clear();
-        foreach (string line in lines) game.Execute(line);
-        return output.ToString();
-    }
 
     [Fact]
     public void DialogsShowTheirMessageAndAnswerThroughTheirCallbacks()
     {
         Commands game = new Commands(output, false);
-        Run(game, "wait 4");
+        Typed.Run(game, output, "wait 4");
         int yes = 0, no = 0, ok = 0;
 
         DialogManager.ShowConfirmationDialog("Sure?", () => yes++, () => no++);
-        string screen = Run(game, "wait 0.5", "show", "click CreditsButton", "wait 0.5", "show");
+        string screen = Typed.Run(game, output, "wait 0.5", "show", "click CreditsButton", "wait 0.5", "show");
         Assert.Contains("YesNoPanelText: Sure?", screen);
         Assert.DoesNotContain("menu CreditsMenu", screen);
-        Run(game, "click YesNoYesButton", "wait 0.5");
+        Typed.Run(game, output, "click YesNoYesButton", "wait 0.5");
         Assert.Equal(1, yes);
         Assert.False(DialogManager.inDialog);
         Assert.Equal(0f, DialogManager.instance.canvasGroup.alpha);
 
         DialogManager.ShowConfirmationDialog("Really?", () => yes++, () => no++);
-        Run(game, "wait 0.5", "click NoButton");
+        Typed.Run(game, output, "wait 0.5", "click NoButton");
         Assert.Equal(new[] { 1, 1 }, new[] { yes, no });
 
         DialogManager.ShowErrorDialog("Broken", () => ok++);
-        Assert.Contains("ErrorPanelText: Broken", Run(game, "wait 0.5", "show", "click ErrorYesButton"));
+        Assert.Contains("ErrorPanelText: Broken", Typed.Run(game, output, "wait 0.5", "show", "click ErrorYesButton"));
         DialogManager.ShowExceptionDialog("Thrown", () => ok++);
-        Assert.Contains("ExceptionPanelText: Thrown", Run(game, "wait 0.5", "show", "click ExceptionYesButton"));
+        Assert.Contains("ExceptionPanelText: Thrown", Typed.Run(game, output, "wait 0.5", "show", "click ExceptionYesButton"));
         Assert.Equal(2, ok);
     }
 

@@ -10,15 +10,6 @@ public class GameOverTests
 {
     readonly StringWriter output = new StringWriter();
 
-    string Run(Commands game, params string[] lines)
-    {
-        output.GetStringBuilder().Clear();
-        TextWriter console = System.Console.Out;
-        System.Console.SetOut(output);
-        foreach (string line in lines) game.Execute(line);
-        System.Console.SetOut(console);
-        return output.ToString();
-    }
 
     static void KillPlayer()
     {
@@ -30,21 +21,21 @@ public class GameOverTests
     {
         Scores.Clear();
         Commands game = PlayTests.StartedGame(output);
-        Run(game, "hold Attack 1", "wait 1");
+        Typed.Run(game, output, "hold Attack 1", "wait 1");
         KillPlayer();
-        string screen = Run(game, "wait 3", "show");
+        string screen = Typed.Run(game, output, "wait 3", "show");
         Assert.Contains("StatsText: " + (int)PlayerStats.myPlayerStats.shotsFired + " | 0<size=-5>%</size> | 0 | 0 |", screen);
         Assert.Contains("ScoreText: <size=-6>Score:</size> <color=#FFB74B>0</color>", screen);
         Assert.Contains("menu GameOverMenu > SubmitScoreButton", screen);
 
-        Run(game, "press Attack", "wait 0.5", "type GuestNameInput Ana", "click SubmitGuestButton");
+        Typed.Run(game, output, "press Attack", "wait 0.5", "type GuestNameInput Ana", "click SubmitGuestButton");
         Score[] stored = null;
         Scores.Get(scores => stored = scores, 0, 10, false);
         Assert.Equal("Ana", stored.Single().PlayerName);
 
-        Assert.Contains("state Running", Run(game, "click TryAgainButton", "wait 6", "show"));
+        Assert.Contains("state Running", Typed.Run(game, output, "click TryAgainButton", "wait 6", "show"));
         KillPlayer();
-        screen = Run(game, "wait 3", "click GameOverMenuButton", "wait 3", "show");
+        screen = Typed.Run(game, output, "wait 3", "click GameOverMenuButton", "wait 3", "show");
         Assert.Contains("Leaderboards: Ana - <color=#DD900A>0</color>", screen);
         Assert.Contains("menu MainMenu > PlayButton", screen);
     }
@@ -55,15 +46,15 @@ public class GameOverTests
         Commands game = PlayTests.StartedGame(output);
         Rewired.Joystick pad = Rewired.ReInput.players.GetPlayer(0).controllers.AddJoystick(true);
         pad.SetVibration(1, 1);
-        Assert.Contains("menu _PauseCamera > ResumeButton", Run(game, "press Start", "wait 0.5", "show"));
+        Assert.Contains("menu _PauseCamera > ResumeButton", Typed.Run(game, output, "press Start", "wait 0.5", "show"));
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal(0f, pad.vibrationLeftMotor);
-        Assert.Contains("state Running", Run(game, "press Start", "wait 1", "show"));
+        Assert.Contains("state Running", Typed.Run(game, output, "press Start", "wait 1", "show"));
         Assert.Equal(1f, Time.timeScale);
 
-        Run(game, "press Start", "wait 0.5", "click ResumeButton", "wait 1");
+        Typed.Run(game, output, "press Start", "wait 0.5", "click ResumeButton", "wait 1");
         Assert.Equal(GameState.Running, GameManager.instance.gameState);
-        string menu = Run(game, "press Start", "wait 0.5", "click QuitToMenuButton", "wait 3", "show");
+        string menu = Typed.Run(game, output, "press Start", "wait 0.5", "click QuitToMenuButton", "wait 3", "show");
         Assert.Contains("menu MainMenu > PlayButton", menu);
         Assert.Empty(PlayerController.Players);
         Assert.Empty(ProjectileController.Projectiles);
@@ -75,11 +66,11 @@ public class GameOverTests
         Scores.Clear();
         Scores.Add(7, "7", "Bo", 290481);
         Commands game = new Commands(output, false);
-        string screen = Run(game, "wait 4", "click GameJoltButton", "wait 0.5", "show");
+        string screen = Typed.Run(game, output, "wait 4", "click GameJoltButton", "wait 0.5", "show");
         Assert.Contains("Sign-in failed", screen);
         Assert.Contains("menu MainMenu >", screen);
         Assert.Null(GameJolt.API.Manager.Instance.CurrentUser);
-        Assert.Contains("Bo - 7", Run(game, "click SignOutButton", "wait 0.3", "click LeaderboardsButton"));
+        Assert.Contains("Bo - 7", Typed.Run(game, output, "click SignOutButton", "wait 0.3", "click LeaderboardsButton"));
     }
 
     [Fact]

@@ -9,12 +9,6 @@ public class MainMenuTests
 {
     readonly StringWriter output = new StringWriter();
 
-    string Run(Commands game, params string[] lines)
-    {
-        output.GetStringBuilder().Clear();
-        foreach (string line in lines) game.Execute(line);
-        return output.ToString();
-    }
 
     [Fact]
     public void MenuGlidesInWithMusicScoresAndMovesItsSelection()
@@ -22,27 +16,27 @@ public class MainMenuTests
         Scores.Clear();
         Scores.Add(120, "120", "Ana", 290481);
         Commands game = new Commands(output, false);
-        string screen = Run(game, "wait 4", "show");
+        string screen = Typed.Run(game, output, "wait 4", "show");
         Assert.Contains("PlayButton: Play", screen);
         Assert.Contains("Leaderboards: Ana - <color=#DD900A>120</color>", screen);
         Assert.Contains("menu MainMenu > PlayButton", screen);
         Assert.Contains("state MenuScreen", screen);
         Assert.Contains(RuntimeManager.Instances, sound => sound.Path == "event:/Music/Menu" && sound.Playing);
 
-        Assert.Contains("menu MainMenu > OptionsButton", Run(game, "press DownButton", "show"));
-        Assert.Contains("menu MainMenu > CreditsButton", Run(game, "hover CreditsButton", "show"));
-        Assert.Contains("CreditsText: Made with", Run(game, "wait 0.3", "press Attack", "wait 0.5", "show"));
+        Assert.Contains("menu MainMenu > OptionsButton", Typed.Run(game, output, "press DownButton", "show"));
+        Assert.Contains("menu MainMenu > CreditsButton", Typed.Run(game, output, "hover CreditsButton", "show"));
+        Assert.Contains("CreditsText: Made with", Typed.Run(game, output, "wait 0.3", "press Attack", "wait 0.5", "show"));
     }
 
     [Fact]
     public void EachPanelOpensFromItsButtonAndBackReturnsToTheMenu()
     {
         Commands game = new Commands(output, false);
-        Run(game, "wait 4");
+        Typed.Run(game, output, "wait 4");
         foreach (string panel in new[] { "Credits", "Options", "Customize" })
         {
-            Assert.Contains("menu " + panel + "Menu > " + panel + "MenuBackButton", Run(game, "click " + panel + "Button", "wait 1", "show"));
-            string back = Run(game, "press Back", "wait 1.5", "show");
+            Assert.Contains("menu " + panel + "Menu > " + panel + "MenuBackButton", Typed.Run(game, output, "click " + panel + "Button", "wait 1", "show"));
+            string back = Typed.Run(game, output, "press Back", "wait 1.5", "show");
             Assert.Contains("menu MainMenu >", back);
             Assert.DoesNotContain(panel + "MenuBackButton: Back", back);
         }

@@ -25,17 +25,11 @@ public class OptionsTests : IDisposable
         QualitySettings.SetQualityLevel(3);
     }
 
-    string Run(Commands game, params string[] lines)
-    {
-        output.GetStringBuilder().Clear();
-        foreach (string line in lines) game.Execute(line);
-        return output.ToString();
-    }
 
     Commands Panel(string name)
     {
         Commands game = new Commands(output, false);
-        Run(game, "wait 4", "click " + name + "Button", "wait 1");
+        Typed.Run(game, output, "wait 4", "click " + name + "Button", "wait 1");
         return game;
     }
 
@@ -48,27 +42,27 @@ public class OptionsTests : IDisposable
     public void OptionsAreHeardAtOnceAppliedAfterARestartAndDiscardedByBack()
     {
         Commands game = Panel("Options");
-        Run(game, Next(1));
+        Typed.Run(game, output, Next(1));
         Assert.Equal(0f, Bus("SFX"));
-        Assert.Contains("SfxButton: Sound effects: 10", Run(game, "click DefaultsButton", "show"));
+        Assert.Contains("SfxButton: Sound effects: 10", Typed.Run(game, output, "click DefaultsButton", "show"));
         Assert.Equal(1f, Bus("SFX"));
-        Run(game, Next(-1).Concat(Next(-1)).Concat(Next(1)).ToArray());
-        string applied = Run(game, "press DownButton", "wait 0.3", "press Attack", "wait 0.5", "show");
+        Typed.Run(game, output, Next(-1).Concat(Next(-1)).Concat(Next(1)).ToArray());
+        string applied = Typed.Run(game, output, "press DownButton", "wait 0.3", "press Attack", "wait 0.5", "show");
         Assert.Contains("LanguageButton: Idioma: Espanol", applied);
         Assert.Contains("OptionsMenuBackButton: Volver", applied);
         Assert.False(CameraManager.instance.screenshakeenabled);
 
         game = Panel("Options");
-        string restarted = Run(game, "show");
+        string restarted = Typed.Run(game, output, "show");
         Assert.Contains("SfxButton: Efectos: 10", restarted);
         Assert.Contains("MusicButton: Música: 9", restarted);
         Assert.Contains("ScreenShakeButton: Temblor de pantalla: No", restarted);
         Assert.Equal(0.9f, Bus("Music"));
         Assert.False(CameraManager.instance.screenshakeenabled);
 
-        Run(game, Next(-1));
+        Typed.Run(game, output, Next(-1));
         Assert.Equal(0.9f, Bus("SFX"));
-        Run(game, "press Back", "wait 1");
+        Typed.Run(game, output, "press Back", "wait 1");
         Assert.Equal(1f, Bus("SFX"));
 
         GameObject.Find("MusicSlider").GetComponent<Slider>().value = 3;
@@ -81,18 +75,18 @@ public class OptionsTests : IDisposable
         Commands game = Panel("Customize");
         Material body = MenuManager.get.mainMenuCharacter.GetComponentInChildren<SkinnedMeshRenderer>().sharedMaterial;
         Color start = body.GetColor("_ClothingStart");
-        Run(game, "click RandomizeButton");
+        Typed.Run(game, output, "click RandomizeButton");
         Assert.NotEqual(start, body.GetColor("_ClothingStart"));
 
         Color typed = new Color(0.2f, 0.8f, 0.4f, 1f);
         Image preview = GameObject.Find("ClothingStartButton").GetComponentInChildren<Image>();
-        Run(game, "click ClothingStartButton", "wait 0.5", "type ColorPicker #33CC66");
+        Typed.Run(game, output, "click ClothingStartButton", "wait 0.5", "type ColorPicker #33CC66");
         Assert.Equal(typed, body.GetColor("_ClothingStart"));
         Assert.NotEqual(typed, preview.color);
-        Assert.Contains("menu CustomizeMenu >", Run(game, "press Back", "wait 0.5", "show"));
+        Assert.Contains("menu CustomizeMenu >", Typed.Run(game, output, "press Back", "wait 0.5", "show"));
         Assert.Equal(typed, preview.color);
 
-        Run(game, "click ApplyColorsButton", "press Back", "wait 1.5", "click PlayButton", "wait 6");
+        Typed.Run(game, output, "click ApplyColorsButton", "press Back", "wait 1.5", "click PlayButton", "wait 6");
         Assert.Equal(typed, PlayerController.Players[0].GetComponent<SkinnedMeshRenderer>().sharedMaterial.GetColor("_ClothingStart"));
     }
 
@@ -100,7 +94,7 @@ public class OptionsTests : IDisposable
     public void LowQualityUsesTheLowEndMaterialAndLightWithoutPostProcessing()
     {
         QualitySettings.SetQualityLevel(0);
-        Run(new Commands(output, false), "wait 4");
+        Typed.Run(new Commands(output, false), output, "wait 4");
         Assert.StartsWith("PlayerMaterialMac", MenuManager.get.mainMenuCharacter.GetComponentInChildren<SkinnedMeshRenderer>().sharedMaterial.name);
         Assert.True(MenuManager.get.MacLight.enabled);
         Assert.False(CameraManager.instance.ppBehaviour.enabled);

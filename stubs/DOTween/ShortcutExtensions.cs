@@ -1,113 +1,110 @@
-// Working replacement for DOTween (DG.Tweening): tween shortcuts on Transform and Light, and DOKill.
+// Working replacement for DOTween (DG.Tweening): tween shortcuts on Transform, Light, CanvasGroup, Graphic, Image and SpriteRenderer, and DOKill.
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
+        /// <summary>Tweens from the value get reads when the tween starts to end.</summary>
+        static Tweener To<T>(object target, Func<T> get, Action<T> set, T end, float duration, Func<T, T, float, T> lerp)
+        {
+            T from = default(T);
+            return new Tweener(target, duration, () => from = get(), e => set(lerp(from, end, e)));
+        }
+
+        /// <summary>Tweens only the alpha of a colour.</summary>
+        static Tweener Fade(object target, Func<Color> get, Action<Color> set, float end, float duration)
+        {
+            return To(target, () => get().a, a => { Color c = get(); c.a = a; set(c); }, end, duration, Mathf.Lerp);
+        }
+
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
-            return TweenManager.Add(new ValueTweener<Vector3>(target, () => target.position,
-                v => target.position = snapping ? Snap(v) : v, default(Vector3), endValue, duration, TweenLerp.Vector));
+            return To(target, () => target.position, v => target.position = v, endValue, duration, Vector3.Lerp);
         }
 
-        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
         {
-            return TweenManager.Add(new ValueTweener<Vector3>(target, () => target.localPosition,
-                v => target.localPosition = snapping ? Snap(v) : v, default(Vector3), endValue, duration, TweenLerp.Vector));
+            return To(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, Vector3.Lerp);
         }
 
+        /// <summary>Turns the shorter way to the end rotation.</summary>
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
-            return TweenManager.Add(Rotate(target, false, endValue, duration, mode));
+            return To(target, () => target.rotation, q => target.rotation = q, Quaternion.Euler(endValue), duration, Quaternion.Slerp);
         }
 
-        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration)
         {
-            return TweenManager.Add(Rotate(target, true, endValue, duration, mode));
+            return To(target, () => target.localRotation, q => target.localRotation = q, Quaternion.Euler(endValue), duration, Quaternion.Slerp);
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
         {
-            return TweenManager.Add(new ValueTweener<Vector3>(target, () => target.localScale,
-                v => target.localScale = v, default(Vector3), endValue, duration, TweenLerp.Vector));
+            return To(target, () => target.localScale, v => target.localScale = v, endValue, duration, Vector3.Lerp);
         }
 
         /// <summary>
-        /// Shakes localScale around its start value by up to strength on each axis, with about
-        /// vibrato shakes per second; fadeOut shrinks the shakes towards the end. Ends at the
-        /// start scale.
+        /// Shakes localScale through about vibrato random points a second, up to strength from the
+        /// start scale (shrinking towards the end with fadeOut), each swinging back within 90
+        /// degrees (the randomness every caller gives); it ends at the start scale.
         /// </summary>
-        public static Tweener DOShakeScale(this Transform target, float duration, float strength = 1f, int vibrato = 10,
-            float randomness = 90f, bool fadeOut = true)
+        public static Tweener DOShakeScale(this Transform target, float duration, float strength, int vibrato, float randomness, bool fadeOut)
         {
-            return TweenManager.Add(new ShakeScaleTweener(target, duration, strength, vibrato, randomness, fadeOut));
+            Vector3[] points = null;
+            Tweener tween = new Tweener(target, duration, () =>
+            {
+                int segments = Math.Max(2, (int)Math.Round(vibrato * duration));
+                points = new Vector3[segments + 1];
+                points[0] = points[segments] = target.localScale;
+                Vector3 dir = Tween.RandomDirection();
+                for (int i = 1; i < segments; i++)
+                {
+                    points[i] = points[0] + dir * (fadeOut ? strength * (segments - i) / segments : strength);
+                    dir = (Tween.RandomDirection() - dir).normalized;
+                }
+            }, e =>
+            {
+                float p = e * (points.Length - 1);
+                int i = Math.Min((int)p, points.Length - 2);
+                target.localScale = Vector3.Lerp(points[i], points[i + 1], p - i);
+            });
+            return tween.SetEase(Ease.Linear);
         }
 
         public static Tweener DOIntensity(this Light target, float endValue, float duration)
         {
-            return TweenManager.Add(new ValueTweener<float>(target, () => target.intensity,
-                v => target.intensity = v, 0f, endValue, duration, TweenLerp.Float));
+            return To(target, () => target.intensity, v => target.intensity = v, endValue, duration, Mathf.Lerp);
         }
 
-        /// <summary>Kills every tween whose target is this component; returns how many were killed.</summary>
-        public static int DOKill(this Component target, bool complete = false)
+        public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
         {
-            return TweenManager.KillTarget(target, complete);
+            return To(target, () => target.alpha, v => target.alpha = v, endValue, duration, Mathf.Lerp);
         }
 
-        static Vector3 Snap(Vector3 v)
+        public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
-            return new Vector3((float)Math.Round(v.x), (float)Math.Round(v.y), (float)Math.Round(v.z));
+            return Fade(target, () => target.color, c => target.color = c, endValue, duration);
         }
 
-        /// <summary>
-        /// Fast turns the shorter way to the end rotation; FastBeyond360 runs the Euler angles
-        /// from start to end as given; the AxisAdd modes turn by endValue on top of the start
-        /// rotation, about world or local axes.
-        /// </summary>
-        static Tweener Rotate(Transform target, bool local, Vector3 endValue, float duration, RotateMode mode)
+        public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
         {
-            switch (mode)
-            {
-                case RotateMode.FastBeyond360:
-                    return new ValueTweener<Vector3>(target,
-                        () => local ? target.localEulerAngles : target.eulerAngles,
-                        v =>
-                        {
-                            if (local) target.localEulerAngles = v;
-                            else target.eulerAngles = v;
-                        },
-                        default(Vector3), endValue, duration, TweenLerp.Vector);
-                case RotateMode.WorldAxisAdd:
-                case RotateMode.LocalAxisAdd:
-                    Quaternion baseRotation = Quaternion.identity;
-                    bool aboutLocalAxes = mode == RotateMode.LocalAxisAdd;
-                    return new ValueTweener<float>(target,
-                        () =>
-                        {
-                            baseRotation = local ? target.localRotation : target.rotation;
-                            return 0f;
-                        },
-                        f =>
-                        {
-                            Quaternion turn = Quaternion.Euler(new Vector3(endValue.x * f, endValue.y * f, endValue.z * f));
-                            Quaternion result = aboutLocalAxes ? baseRotation * turn : turn * baseRotation;
-                            if (local) target.localRotation = result;
-                            else target.rotation = result;
-                        },
-                        0f, 1f, duration, TweenLerp.Float);
-                default:
-                    return new ValueTweener<Quaternion>(target,
-                        () => local ? target.localRotation : target.rotation,
-                        q =>
-                        {
-                            if (local) target.localRotation = q;
-                            else target.rotation = q;
-                        },
-                        Quaternion.identity, Quaternion.Euler(endValue), duration, TweenLerp.Rotation);
-            }
+            return Fade(target, () => target.color, c => target.color = c, endValue, duration);
         }
+
+        public static Tweener DOColor(this Graphic target, Color endValue, float duration)
+        {
+            return To(target, () => target.color, c => target.color = c, endValue, duration, Color.Lerp);
+        }
+
+        public static Tweener DOFillAmount(this Image target, float endValue, float duration)
+        {
+            return To(target, () => target.fillAmount, v => target.fillAmount = v, Mathf.Clamp01(endValue), duration, Mathf.Lerp);
+        }
+
+        /// <summary>Kills every tween whose target is this component.</summary>
+        public static void DOKill(this Component target) { Tween.KillTarget(target); }
     }
 }

@@ -5,27 +5,10 @@ using UnityEngine;
 
 namespace MEC
 {
-    /// <summary>Names a coroutine started with Timing.RunCoroutine.</summary>
-    public struct CoroutineHandle
-    {
-        readonly int id;
-
-        internal CoroutineHandle(int id)
-        {
-            this.id = id;
-        }
-
-        public override string ToString()
-        {
-            return "CoroutineHandle " + id;
-        }
-    }
-
     /// <summary>
-    /// Runs coroutines that yield floats. A yielded value later than LocalTime means "resume
-    /// when LocalTime reaches it" (what WaitForSeconds returns); any other value means "resume
-    /// next frame". LocalTime is scaled time, advanced by Time.deltaTime at the start of each
-    /// frame, and the coroutines step in the engine's Updating.
+    /// Runs coroutines that yield floats: a value later than the local clock means "resume when
+    /// the clock reaches it" (what WaitForSeconds returns), any other "resume next frame". The
+    /// clock is scaled time, advanced at the start of each frame; coroutines step in Update.
     /// </summary>
     public static class Timing
     {
@@ -39,37 +22,34 @@ namespace MEC
 
         static readonly List<Routine> routines = new List<Routine>();
         static double localTime;
-        static int nextId = 1;
 
         static Timing()
         {
-            EngineHost.FrameStarting += AdvanceClock;
+            EngineHost.FrameStarting += () => localTime += Time.deltaTime;
             EngineHost.Updating += StepAll;
-            EngineHost.Resetting += Clear;
+            EngineHost.Resetting += () =>
+            {
+                routines.Clear();
+                localTime = 0.0;
+            };
         }
 
         /// <summary>Starts the coroutine; its first part runs now, up to its first yield.</summary>
-        public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine)
+        public static void RunCoroutine(IEnumerator<float> coroutine)
         {
-            var handle = new CoroutineHandle(nextId++);
-            if (coroutine == null) return handle;
             var routine = new Routine { body = coroutine };
             routines.Add(routine);
             Advance(routine);
             if (routine.done) routines.Remove(routine);
-            return handle;
         }
 
         /// <summary>Yield the result to resume once this many seconds of scaled time have passed.</summary>
-        public static float WaitForSeconds(float waitTime)
-        {
-            if (float.IsNaN(waitTime)) waitTime = 0f;
-            return (float)(localTime + waitTime);
-        }
+        public static float WaitForSeconds(float waitTime) { return (float)(localTime + waitTime); }
 
-        static void AdvanceClock()
+        /// <summary>Ends the coroutine, before any further step, once the object is destroyed or inactive.</summary>
+        public static IEnumerator<float> CancelWith(this IEnumerator<float> coroutine, GameObject gameObject)
         {
-            localTime += Time.deltaTime;
+            while (gameObject != null && gameObject.activeInHierarchy && coroutine.MoveNext()) yield return coroutine.Current;
         }
 
         static void StepAll()
@@ -77,39 +57,26 @@ namespace MEC
             foreach (Routine routine in routines.ToArray())
             {
                 // The small margin keeps float rounding of the yielded time from costing a frame.
-                if (routine.done || Time.frameCount < routine.notBeforeFrame || routine.resumeAt > localTime + 1e-4) continue;
-                Advance(routine);
+                if (!routine.done && Time.frameCount >= routine.notBeforeFrame && routine.resumeAt <= localTime + 1e-4) Advance(routine);
             }
             routines.RemoveAll(r => r.done);
         }
 
         static void Advance(Routine routine)
         {
-            bool more;
             try
             {
-                more = routine.body.MoveNext();
+                routine.done = !routine.body.MoveNext();
             }
             catch (Exception e)
             {
                 Console.Error.WriteLine("MEC: a coroutine threw and was stopped: " + e);
-                more = false;
-            }
-            if (!more)
-            {
                 routine.done = true;
-                return;
             }
+            if (routine.done) return;
             float wait = routine.body.Current;
             routine.resumeAt = wait > localTime ? wait : 0.0;
             routine.notBeforeFrame = Time.frameCount + 1;
-        }
-
-        static void Clear()
-        {
-            foreach (Routine routine in routines) routine.done = true;
-            routines.Clear();
-            localTime = 0.0;
         }
     }
 }

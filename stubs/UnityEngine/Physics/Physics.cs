@@ -1,113 +1,143 @@
-// Stand-in for Unity's engine (UnityEngine): ray and line queries over the active colliders, nearest hit first.
+// Stand-in for Unity's engine (UnityEngine): box and sphere colliders, ray and line queries over the active ones (nearest hit first), layer masks and a Rigidbody with no simulation.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public struct RaycastHit
     {
-        Vector3 m_Point;
-        Vector3 m_Normal;
-        float m_Distance;
-        Collider m_Collider;
-        Rigidbody m_Rigidbody;
+        public Vector3 point;
+        public float distance;
+        public Collider collider;
 
-        internal RaycastHit(Vector3 point, Vector3 normal, float distance, Collider collider, Rigidbody rigidbody)
-        {
-            m_Point = point;
-            m_Normal = normal;
-            m_Distance = distance;
-            m_Collider = collider;
-            m_Rigidbody = rigidbody;
-        }
-
-        public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-        public float distance { get { return m_Distance; } set { m_Distance = value; } }
-        public Collider collider { get { return m_Collider; } }
-
-        // The rigidbody's transform when the collider belongs to one, else the collider's.
+        /// <summary>The transform of the collider's rigidbody, if any, else the collider's.</summary>
         public Transform transform
         {
             get
             {
-                if (m_Rigidbody != null)
-                {
-                    return m_Rigidbody.transform;
-                }
-                return m_Collider != null ? m_Collider.transform : null;
+                Rigidbody body = collider.GetComponentInParent<Rigidbody>();
+                return body != null ? body.transform : collider.transform;
             }
         }
     }
 
     public static class Physics
     {
-        // Every layer but 2 ("Ignore Raycast"), as in Unity.
+        /// <summary>Every layer but 2 ("Ignore Raycast"), as in Unity.</summary>
         public const int DefaultRaycastLayers = ~(1 << 2);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
-            RaycastHit hit;
-            return Cast(origin, direction, maxDistance, layerMask, out hit);
+            return Raycast(origin, direction, out RaycastHit hit, maxDistance, layerMask);
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
-            return Cast(origin, direction, maxDistance, layerMask, out hitInfo);
-        }
-
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit hit;
-            return Cast(ray.origin, ray.direction, maxDistance, layerMask, out hit);
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Cast(ray.origin, ray.direction, maxDistance, layerMask, out hitInfo);
+            hitInfo = default(RaycastHit);
+            float length = direction.magnitude;
+            if (length < 1e-7f || float.IsNaN(length) || maxDistance < 0f) return false;
+            Vector3 dir = direction / length;
+            foreach (Collider c in Collider.Live())
+            {
+                if (!c.gameObject.activeInHierarchy || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                if (c.CastRay(origin, dir, maxDistance, out float distance) && (hitInfo.collider is null || distance < hitInfo.distance))
+                {
+                    hitInfo = new RaycastHit { point = origin + dir * distance, distance = distance, collider = c };
+                }
+            }
+            return !(hitInfo.collider is null);
         }
 
         public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
         {
-            RaycastHit hit;
-            return Linecast(start, end, out hit, layerMask);
+            return Raycast(start, end - start, out RaycastHit hit, (end - start).magnitude, layerMask);
+        }
+    }
+
+    public struct LayerMask
+    {
+        static readonly string[] names = new string[32];
+
+        public int value;
+
+        public static implicit operator int(LayerMask mask) { return mask.value; }
+
+        public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
+
+        /// <summary>Host: names one of the project's layers.</summary>
+        public static void SetLayerName(int layer, string layerName) { names[layer] = layerName; }
+    }
+
+    public class Rigidbody : Component
+    {
+    }
+
+    public abstract class Collider : Component
+    {
+        static readonly List<Collider> all = new List<Collider>();
+
+        protected Collider() { all.Add(this); }
+
+        /// <summary>The colliders not destroyed.</summary>
+        internal static List<Collider> Live()
+        {
+            all.RemoveAll(c => c == null);
+            return all;
         }
 
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
-        {
-            Vector3 delta = end - start;
-            return Cast(start, delta, delta.magnitude, layerMask, out hitInfo);
-        }
+        /// <summary>A ray (normalized world direction) against the shape; one that starts inside misses, as in Unity.</summary>
+        internal abstract bool CastRay(Vector3 origin, Vector3 direction, float maxDistance, out float distance);
 
-        static bool Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, out RaycastHit hitInfo)
-        {
-            hitInfo = default(RaycastHit);
-            float length = direction.magnitude;
-            if (length < 1e-7f || float.IsNaN(length) || maxDistance < 0f)
-            {
-                return false;
-            }
-            Vector3 dir = direction / length;
+        internal static Vector3 Mul(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 
-            bool found = false;
-            float best = 0f;
-            List<Collider> colliders = Collider.Live();
-            for (int i = 0; i < colliders.Count; i++)
+        internal static Vector3 Div(Vector3 a, Vector3 b) { return new Vector3(a.x / b.x, a.y / b.y, a.z / b.z); }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center = new Vector3(0f, 0f, 0f);
+        public Vector3 size = new Vector3(1f, 1f, 1f);
+
+        internal override bool CastRay(Vector3 origin, Vector3 direction, float maxDistance, out float distance)
+        {
+            distance = 0f;
+            Vector3 scale = transform.lossyScale;
+            if (scale.x == 0f || scale.y == 0f || scale.z == 0f) return false;
+            // Slabs in the box's local space; the ray parameter stays the world distance.
+            Quaternion inverse = Quaternion.Inverse(transform.rotation);
+            Vector3 lo = Div(inverse * (origin - transform.position), scale) - center, ld = Div(inverse * direction, scale);
+            float[] o = { lo.x, lo.y, lo.z }, d = { ld.x, ld.y, ld.z }, h = { Math.Abs(size.x) * 0.5f, Math.Abs(size.y) * 0.5f, Math.Abs(size.z) * 0.5f };
+            float near = float.NegativeInfinity, far = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
             {
-                Collider c = colliders[i];
-                if (!c.Queryable || (layerMask & (1 << c.gameObject.layer)) == 0)
+                if (Math.Abs(d[i]) < 1e-12f)
                 {
+                    if (Math.Abs(o[i]) > h[i]) return false;
                     continue;
                 }
-                float distance;
-                Vector3 normal;
-                if (c.CastRay(origin, dir, maxDistance, out distance, out normal) && (!found || distance < best))
-                {
-                    found = true;
-                    best = distance;
-                    hitInfo = new RaycastHit(origin + dir * distance, normal, distance, c, c.FindRigidbody());
-                }
+                float t1 = (-h[i] - o[i]) / d[i], t2 = (h[i] - o[i]) / d[i];
+                near = Math.Max(near, Math.Min(t1, t2));
+                far = Math.Min(far, Math.Max(t1, t2));
+                if (near > far) return false;
             }
-            return found;
+            distance = near;
+            return near >= 0f && near <= maxDistance;
+        }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center = new Vector3(0f, 0f, 0f);
+        public float radius = 0.5f;
+
+        internal override bool CastRay(Vector3 origin, Vector3 direction, float maxDistance, out float distance)
+        {
+            Vector3 scale = transform.lossyScale;
+            float r = Math.Abs(radius) * Math.Max(Math.Abs(scale.x), Math.Max(Math.Abs(scale.y), Math.Abs(scale.z)));
+            Vector3 m = origin - (transform.position + transform.rotation * Mul(center, scale));
+            float b = Vector3.Dot(m, direction), c = Vector3.Dot(m, m) - r * r, disc = b * b - c;
+            distance = -b - (float)Math.Sqrt(disc);
+            return c > 0f && b <= 0f && disc >= 0f && distance <= maxDistance;
         }
     }
 }

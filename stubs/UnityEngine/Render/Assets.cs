@@ -1,121 +1,75 @@
-// Stand-in for Unity's engine (UnityEngine): materials, shaders, meshes, textures and sprites as plain data.
+// Stand-in for Unity's engine (UnityEngine, UnityEngine.Rendering): materials, shaders, meshes and sprites as plain data; GL and Gizmos draw nothing, GL counts the vertices sent.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    /// <summary>Keeps the colours, floats and ints set on it; an unset colour reads as (0, 0, 0, 0).</summary>
     public class Material : Object
     {
-        Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        Dictionary<string, float> floats = new Dictionary<string, float>();
+        readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
-        public Shader shader { get; set; }
-
-        public Material(Shader shader)
-        {
-            this.shader = shader;
-            name = "";
-            // Unity's usual shaders start with a white main colour.
-            colors["_Color"] = new Color(1f, 1f, 1f, 1f);
-        }
+        public Material(Shader shader) { name = ""; }
 
         public Material(Material source)
         {
-            shader = source.shader;
             name = source.name;
-            foreach (KeyValuePair<string, Color> pair in source.colors)
-            {
-                colors[pair.Key] = pair.Value;
-            }
-            foreach (KeyValuePair<string, float> pair in source.floats)
-            {
-                floats[pair.Key] = pair.Value;
-            }
+            foreach (KeyValuePair<string, object> pair in source.values) values[pair.Key] = pair.Value;
         }
 
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
+        public void SetColor(string name, Color value) { values[name] = value; }
 
-        public void SetColor(string name, Color value)
-        {
-            colors[name] = value;
-        }
+        public Color GetColor(string name) { return values.TryGetValue(name, out object value) && value is Color c ? c : default(Color); }
 
-        // Unset colours read as (0, 0, 0, 0), as a property the shader lacks does in Unity.
-        public Color GetColor(string name)
-        {
-            Color value;
-            return colors.TryGetValue(name, out value) ? value : default(Color);
-        }
+        public void SetFloat(string name, float value) { values[name] = value; }
 
-        public void SetFloat(string name, float value)
-        {
-            floats[name] = value;
-        }
+        public void SetInt(string name, int value) { values[name] = (float)value; }
 
-        public float GetFloat(string name)
-        {
-            float value;
-            return floats.TryGetValue(name, out value) ? value : 0f;
-        }
-
-        // Ints are kept as floats, as Unity does.
-        public void SetInt(string name, int value)
-        {
-            floats[name] = value;
-        }
-
-        public int GetInt(string name)
-        {
-            return (int)GetFloat(name);
-        }
-
-        public bool SetPass(int pass)
-        {
-            return true;
-        }
+        public void SetPass(int pass) { }
     }
 
     public class Shader : Object
     {
-        static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
-
-        // A shader of that name (the same one for the same name).
-        public static Shader Find(string name)
-        {
-            Shader shader;
-            if (!found.TryGetValue(name, out shader) || shader == null)
-            {
-                shader = new Shader();
-                shader.name = name;
-                found[name] = shader;
-            }
-            return shader;
-        }
+        public static Shader Find(string name) { return new Shader { name = name }; }
     }
 
     public class Mesh : Object
     {
     }
 
-    public class Texture : Object
-    {
-        public int width { get; set; }
-        public int height { get; set; }
-    }
-
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
-    }
-
     public class Sprite : Object
     {
     }
+
+    public static class GL
+    {
+        public const int QUADS = 7;
+
+        /// <summary>Host: vertices sent since the program started.</summary>
+        public static int VertexCount;
+
+        public static void Begin(int mode) { }
+        public static void End() { }
+        public static void PushMatrix() { }
+        public static void PopMatrix() { }
+        public static void Color(Color c) { }
+        public static void TexCoord(Vector3 v) { }
+        public static void Vertex(Vector3 v) { VertexCount++; }
+        public static void Vertex3(float x, float y, float z) { VertexCount++; }
+    }
+
+    public static class Gizmos
+    {
+        public static Color color;
+
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum BlendMode { SrcAlpha = 5, OneMinusSrcAlpha = 10 }
+
+    public enum CullMode { Off = 0 }
 }

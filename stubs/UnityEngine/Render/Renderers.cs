@@ -1,15 +1,14 @@
-// Stand-in for Unity's engine (UnityEngine): renderer components that hold materials and report visibility to the main camera.
+// Stand-in for Unity's engine (UnityEngine): renderers that hold materials and report visibility to the main camera; lights, particle systems and 3D text holding their settings.
 namespace UnityEngine
 {
     public class Renderer : Component
     {
-        [field: SerializeField]
-        public bool enabled { get; set; } = true;
+        public bool enabled = true;
 
         [SerializeField]
         Material m_SharedMaterial;
 
-        // The copy this renderer made for itself (not serialized, so a clone makes its own).
+        // The copy this renderer made for itself (not copied by Instantiate, so a clone makes its own).
         [System.NonSerialized]
         Material instance;
 
@@ -19,40 +18,29 @@ namespace UnityEngine
             set { m_SharedMaterial = value; }
         }
 
-        // The renderer's own copy of its material, made on first use.
+        /// <summary>The renderer's own copy of its material, made on first use.</summary>
         public Material material
         {
             get
             {
-                if (m_SharedMaterial == null)
-                {
-                    return null;
-                }
-                if (!ReferenceEquals(m_SharedMaterial, instance))
+                if (m_SharedMaterial != null && !ReferenceEquals(m_SharedMaterial, instance))
                 {
                     instance = new Material(m_SharedMaterial);
                     instance.name = m_SharedMaterial.name + " (Instance)";
                     m_SharedMaterial = instance;
                 }
-                return instance;
+                return m_SharedMaterial;
             }
             set { m_SharedMaterial = value; }
         }
 
-        // Its position is inside the main camera's view.
+        /// <summary>Its position is inside the main camera's view.</summary>
         public bool isVisible
         {
             get
             {
-                if (!enabled || gameObject == null || !gameObject.activeInHierarchy)
-                {
-                    return false;
-                }
                 Camera cam = Camera.main;
-                if (cam == null)
-                {
-                    return false;
-                }
+                if (!enabled || !gameObject.activeInHierarchy || cam == null) return false;
                 Vector3 v = cam.WorldToViewportPoint(transform.position);
                 return v.z > 0f && v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f;
             }
@@ -73,22 +61,42 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        [field: SerializeField]
-        public Sprite sprite { get; set; }
-
-        [field: SerializeField]
-        public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
+        public Sprite sprite;
+        public Color color = new Color(1f, 1f, 1f, 1f);
     }
 
     public class MeshFilter : Component
     {
-        [field: SerializeField]
-        public Mesh sharedMesh { get; set; }
+        public Mesh mesh;
+    }
 
-        public Mesh mesh
+    public class Light : Behaviour
+    {
+        public float intensity = 1f;
+    }
+
+    public class ParticleSystem : Component
+    {
+        [SerializeField]
+        bool m_EmissionEnabled = true;
+
+        public EmissionModule emission { get { return new EmissionModule { system = this }; } }
+
+        /// <summary>A view on its system: writing through a copy changes the system.</summary>
+        public struct EmissionModule
         {
-            get { return sharedMesh; }
-            set { sharedMesh = value; }
+            internal ParticleSystem system;
+
+            public bool enabled
+            {
+                get { return system.m_EmissionEnabled; }
+                set { system.m_EmissionEnabled = value; }
+            }
         }
+    }
+
+    public class TextMesh : Component
+    {
+        public Color color = new Color(1f, 1f, 1f, 1f);
     }
 }

@@ -1,7 +1,0 @@
-// Stand-in for Unity's engine (UnityEngine): a plain Rigidbody component, no simulation.
-namespace UnityEngine
-{
-    public class Rigidbody : Component
-    {
-    }
-}

@@ -22,11 +22,7 @@ namespace DG.Tweening
         }
     }
 
-    /// <summary>
-    /// A running animation: after the delay it reads its start (startup), then writes the eased
-    /// progress (apply) each Update, or LateUpdate, on scaled time unless independent of the
-    /// time scale. A tween whose target is destroyed ends.
-    /// </summary>
+    /// <summary>After the delay reads its start, then writes the eased progress each Update (or LateUpdate); ends with its target.</summary>
     public class Tween
     {
         static readonly List<Tween> tweens = new List<Tween>();

@@ -46,11 +46,7 @@ namespace DG.Tweening
             return To(target, () => target.localScale, v => target.localScale = v, endValue, duration, Vector3.Lerp);
         }
 
-        /// <summary>
-        /// Shakes localScale through about vibrato random points a second, up to strength from the
-        /// start scale (shrinking towards the end with fadeOut), each swinging back within 90
-        /// degrees (the randomness every caller gives); it ends at the start scale.
-        /// </summary>
+        /// <summary>Shakes localScale through vibrato random points a second, each swinging back within 90 degrees (the randomness callers give).</summary>
         public static Tweener DOShakeScale(this Transform target, float duration, float strength, int vibrato, float randomness, bool fadeOut)
         {
             Vector3[] points = null;

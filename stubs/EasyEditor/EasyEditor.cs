@@ -3,70 +3,37 @@ using System;
 
 namespace EasyEditor
 {
-    public enum MessageType
-    {
-        None,
-        Info,
-        Warning,
-        Error
-    }
+    public enum MessageType { Info, Warning }
 
     /// <summary>Shows a field in the inspector, or a method as a button.</summary>
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
     public sealed class InspectorAttribute : Attribute
     {
         public string group;
         public int order;
     }
 
-    /// <summary>Starts a row of fields laid out side by side.</summary>
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
     public sealed class BeginHorizontalAttribute : Attribute
     {
     }
 
-    /// <summary>Ends the row started by BeginHorizontal.</summary>
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
     public sealed class EndHorizontalAttribute : Attribute
     {
     }
 
-    /// <summary>Shows the member only while the named member equals the value.</summary>
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
     public sealed class VisibilityAttribute : Attribute
     {
-        public string id;
-        public object value;
-
-        public VisibilityAttribute(string id, object value)
-        {
-            this.id = id;
-            this.value = value;
-        }
+        public VisibilityAttribute(string id, object value) { }
     }
 
-    /// <summary>Shows the member without letting it be edited.</summary>
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public sealed class ReadOnlyAttribute : Attribute
     {
     }
 
-    /// <summary>A help box above the member, shown while the named method returns true (always
-    /// when no method is given).</summary>
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
     public sealed class MessageAttribute : Attribute
     {
-        public string text;
-        public MessageType messageType = MessageType.Info;
-        public string method;
+        public string text, method;
+        public MessageType messageType;
 
-        public MessageAttribute()
-        {
-        }
-
-        public MessageAttribute(string text)
-        {
-            this.text = text;
-        }
+        public MessageAttribute(string text = null) { this.text = text; }
     }
 }

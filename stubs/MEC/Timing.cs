@@ -5,11 +5,7 @@ using UnityEngine;
 
 namespace MEC
 {
-    /// <summary>
-    /// Runs coroutines that yield floats: a value later than the local clock means "resume when
-    /// the clock reaches it" (what WaitForSeconds returns), any other "resume next frame". The
-    /// clock is scaled time, advanced at the start of each frame; coroutines step in Update.
-    /// </summary>
+    /// <summary>A yielded time later than the (scaled) clock resumes then, any other value next frame; steps in Update.</summary>
     public static class Timing
     {
         sealed class Routine

@@ -8,29 +8,22 @@ public class ColorChangedEvent : UnityEvent<Color>
 {
 }
 
-/// <summary>The picker's current colour. Setting a different colour (the host does this for a
-/// user picking one) fires onValueChanged with it.</summary>
 public class ColorPicker : MonoBehaviour
 {
     public ColorChangedEvent onValueChanged = new ColorChangedEvent();
 
     [SerializeField]
-    private Color currentColor = new Color(1f, 1f, 1f, 1f);
+    Color currentColor = new Color(1f, 1f, 1f, 1f);
 
+    /// <summary>Setting a different colour (the host does, for a user picking one) fires onValueChanged.</summary>
     public Color CurrentColor
     {
         get { return currentColor; }
         set
         {
-            if (value.r == currentColor.r && value.g == currentColor.g && value.b == currentColor.b && value.a == currentColor.a)
-            {
-                return;
-            }
+            if (value.Equals(currentColor)) return;
             currentColor = value;
-            if (onValueChanged != null)
-            {
-                onValueChanged.Invoke(currentColor);
-            }
+            onValueChanged.Invoke(value);
         }
     }
 }

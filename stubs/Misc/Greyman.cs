@@ -4,46 +4,17 @@ using UnityEngine;
 
 namespace Greyman
 {
-    /// <summary>Points screen-edge arrows at transforms that are off screen. Here it only keeps
-    /// the list of indicated transforms and their indicator type.</summary>
     public class OffScreenIndicator : MonoBehaviour
     {
         public static OffScreenIndicator instance;
 
-        private readonly List<KeyValuePair<Transform, int>> indicated = new List<KeyValuePair<Transform, int>>();
+        /// <summary>Host: the indicated transforms with their indicator type.</summary>
+        public readonly Dictionary<Transform, int> Indicated = new Dictionary<Transform, int>(ReferenceEqualityComparer.Instance);
 
-        /// <summary>Host: the transforms being indicated, with their indicator type.</summary>
-        public IList<KeyValuePair<Transform, int>> Indicated
-        {
-            get { return indicated.AsReadOnly(); }
-        }
+        void Awake() { instance = this; }
 
-        private void Awake()
-        {
-            instance = this;
-        }
+        public void AddIndicator(Transform target, int indicatorID) { if (target != null) Indicated[target] = indicatorID; }
 
-        private void OnDestroy()
-        {
-            if (ReferenceEquals(instance, this))
-            {
-                instance = null;
-            }
-        }
-
-        public void AddIndicator(Transform target, int indicatorID)
-        {
-            if (target == null)
-            {
-                return;
-            }
-            RemoveIndicator(target);
-            indicated.Add(new KeyValuePair<Transform, int>(target, indicatorID));
-        }
-
-        public void RemoveIndicator(Transform target)
-        {
-            indicated.RemoveAll(entry => ReferenceEquals(entry.Key, target));
-        }
+        public void RemoveIndicator(Transform target) { Indicated.Remove(target); }
     }
 }

@@ -1,51 +1,76 @@
-// Working replacement for Rotorz Tile System (Rotorz.Tile): a grid of cells painted with brushes.
+// Working replacement for Rotorz Tile System (Rotorz.Tile): grids of cells painted with brushes, each painted cell with an object made from its brush's prefab.
 using System;
 using UnityEngine;
 
 namespace Rotorz.Tile
 {
-    /// <summary>
-    /// RowCount x ColumnCount cells. A painted cell holds a <see cref="TileData"/> and a child object
-    /// made from its brush's prefab, placed at the local position (column * CellSize.x, 0,
-    /// -row * CellSize.z) (rows run towards -z, columns towards +x, row 0 column 0 at the system's
-    /// origin) and turned Rotation * 90 degrees about y.
-    /// </summary>
+    public class Brush : ScriptableObject
+    {
+        /// <summary>What a painted cell holds; null paints the cell's data without an object.</summary>
+        public GameObject prefab;
+
+        /// <summary>Paints one cell, turned rotation quarter turns about y; cells outside are left alone.</summary>
+        public void PaintWithSimpleRotation(TileSystem system, int row, int column, int rotation)
+        {
+            system.Paint(new TileData { brush = this, Rotation = rotation, PaintedRotation = rotation, Empty = false }, row, column);
+        }
+    }
+
+    public class TilesetBrush : Brush
+    {
+        public Tileset Tileset;
+    }
+
+    public class Tileset : ScriptableObject
+    {
+    }
+
+    [Flags]
+    public enum RefreshFlags { Force = 1, UpdateProcedural = 2 }
+
+    public struct TileIndex
+    {
+        public int row, column;
+
+        public TileIndex(int row, int column)
+        {
+            this.row = row;
+            this.column = column;
+        }
+    }
+
+    [Serializable]
+    public class TileData
+    {
+        public Brush brush;
+        /// <summary>Quarter turns about y of the tile's object, and those it was painted with (saved to level files).</summary>
+        public int Rotation, PaintedRotation;
+        public int variationIndex;
+        /// <summary>The object made from the brush's prefab (null until built).</summary>
+        public GameObject gameObject;
+        public bool Empty = true;
+    }
+
+    /// <summary>A painted cell's object is a child at (column * width, 0, -row * depth), turned Rotation * 90 degrees about y.</summary>
     public class TileSystem : MonoBehaviour
     {
         [SerializeField]
-        private int rowCount;
+        int rowCount, columnCount;
 
         [SerializeField]
-        private int columnCount;
+        Vector3 cellSize = Vector3.one;
 
+        // Row-major; null for an unpainted cell.
         [SerializeField]
-        private Vector3 cellSize = Vector3.one;
+        TileData[] tiles = new TileData[0];
 
-        // Row-major, rowCount * columnCount entries; null or Empty for an unpainted cell.
-        [SerializeField]
-        private TileData[] tiles = new TileData[0];
+        public int RowCount { get { return rowCount; } }
 
-        public int RowCount
-        {
-            get { return rowCount; }
-        }
+        public int ColumnCount { get { return columnCount; } }
 
-        public int ColumnCount
-        {
-            get { return columnCount; }
-        }
-
-        public Vector3 CellSize
-        {
-            get { return cellSize; }
-        }
-
-        /// <summary>
-        /// Sizes the system (as Rotorz's tile system builder does), erasing whatever was painted.
-        /// </summary>
+        /// <summary>Sizes the system (as Rotorz's builder does), erasing whatever was painted.</summary>
         public void CreateSystem(float tileWidth, float tileHeight, float tileDepth, int rows, int columns)
         {
-            if (rows < 0 || columns < 0) throw new ArgumentOutOfRangeException(rows < 0 ? "rows" : "columns");
             EraseAllTiles();
             rowCount = rows;
             columnCount = columns;
@@ -53,112 +78,64 @@ namespace Rotorz.Tile
             tiles = new TileData[rows * columns];
         }
 
-        bool InBounds(int row, int column)
-        {
-            return row >= 0 && column >= 0 && row < rowCount && column < columnCount;
-        }
+        bool InBounds(int row, int column) { return row >= 0 && column >= 0 && row < rowCount && column < columnCount; }
 
         /// <summary>The painted tile, or null for an empty cell or one outside the system.</summary>
         public TileData GetTile(int row, int column)
         {
-            if (!InBounds(row, column)) return null;
-            TileData tile = tiles[row * columnCount + column];
-            return tile == null || tile.Empty ? null : tile;
+            return InBounds(row, column) ? tiles[row * columnCount + column] : null;
         }
 
-        public TileData GetTile(TileIndex index)
-        {
-            return GetTile(index.row, index.column);
-        }
-
-        /// <summary>
-        /// Sets a cell's data to a copy of <paramref name="other"/> (an empty one erases it). The
-        /// cell's object is made by the next <see cref="RefreshAllTiles"/>. Throws for a cell
-        /// outside the system.
-        /// </summary>
+        /// <summary>Sets a cell's data to a copy of other (an empty one erases it); the next RefreshAllTiles makes its object.</summary>
         public void SetTileFrom(int row, int column, TileData other)
         {
-            if (!InBounds(row, column))
-            {
-                throw new IndexOutOfRangeException("Tile (" + row + ", " + column + ") is outside the "
-                                                   + rowCount + " x " + columnCount + " tile system.");
-            }
-            EraseTile(row, column);
-            if (other == null || other.Empty) return;
-            TileData tile = new TileData();
-            tile.CopyFrom(other);
-            tiles[row * columnCount + column] = tile;
+            if (!InBounds(row, column)) return;
+            Erase(row * columnCount + column);
+            if (other != null && !other.Empty) tiles[row * columnCount + column] = new TileData { brush = other.brush, Rotation = other.Rotation, PaintedRotation = other.PaintedRotation, variationIndex = other.variationIndex, Empty = false };
         }
 
-        /// <summary>Empties one cell and destroys its object; cells outside are ignored.</summary>
-        public void EraseTile(int row, int column)
+        internal void Paint(TileData tile, int row, int column)
         {
             if (!InBounds(row, column)) return;
-            int i = row * columnCount + column;
-            TileData tile = tiles[i];
-            if (tile == null) return;
-            DestroyTileObject(tile);
-            tiles[i] = null;
+            Erase(row * columnCount + column);
+            tiles[row * columnCount + column] = tile;
+            Build(row * columnCount + column);
         }
 
         public void EraseAllTiles()
         {
-            for (int i = 0; i < tiles.Length; i++)
-            {
-                if (tiles[i] == null) continue;
-                DestroyTileObject(tiles[i]);
-                tiles[i] = null;
-            }
+            for (int i = 0; i < tiles.Length; i++) Erase(i);
         }
 
-        /// <summary>
-        /// Makes the missing objects of painted cells; with <see cref="RefreshFlags.Force"/> every
-        /// painted cell's object is made anew.
-        /// </summary>
+        /// <summary>Makes the missing objects of painted cells; with Force every painted cell's object anew.</summary>
         public void RefreshAllTiles(RefreshFlags flags)
         {
-            bool force = (flags & RefreshFlags.Force) != 0;
             for (int i = 0; i < tiles.Length; i++)
             {
                 TileData tile = tiles[i];
-                if (tile == null || tile.Empty) continue;
-                if (!force && tile.gameObject != null) continue;
-                DestroyTileObject(tile);
-                BuildTileObject(tile, i / columnCount, i % columnCount);
+                if (tile == null || (tile.gameObject != null && (flags & RefreshFlags.Force) == 0)) continue;
+                if (tile.gameObject != null) Destroy(tile.gameObject);
+                Build(i);
             }
         }
 
-        internal void PaintTile(Brush brush, int row, int column, int rotation)
+        void Build(int i)
         {
-            if (!InBounds(row, column)) return;
-            EraseTile(row, column);
-            TileData tile = new TileData();
-            tile.brush = brush;
-            tile.Rotation = rotation;
-            tile.PaintedRotation = rotation;
-            tile.Empty = false;
-            tiles[row * columnCount + column] = tile;
-            BuildTileObject(tile, row, column);
-        }
-
-        void BuildTileObject(TileData tile, int row, int column)
-        {
+            TileData tile = tiles[i];
+            tile.gameObject = null;
             if (tile.brush == null || tile.brush.prefab == null) return;
             GameObject go = Instantiate(tile.brush.prefab);
             go.name = tile.brush.prefab.name;
             go.transform.SetParent(transform, false);
-            go.transform.localPosition = new Vector3(column * cellSize.x, 0f, -row * cellSize.z);
+            go.transform.localPosition = new Vector3(i % columnCount * cellSize.x, 0f, -(i / columnCount) * cellSize.z);
             go.transform.localRotation = Quaternion.Euler(0f, tile.Rotation * 90f, 0f);
             tile.gameObject = go;
         }
 
-        static void DestroyTileObject(TileData tile)
+        void Erase(int i)
         {
-            if (tile.gameObject != null)
-            {
-                Destroy(tile.gameObject);
-            }
-            tile.gameObject = null;
+            if (tiles[i] != null && tiles[i].gameObject != null) Destroy(tiles[i].gameObject);
+            tiles[i] = null;
         }
     }
 }

@@ -53,12 +53,11 @@ namespace UnityEngine
         /// <summary>Runs one frame of dt seconds (unscaled).</summary>
         public static void Frame(float dt = 1f / 60f)
         {
-            Time.frameCount++;
             Time.Advance(dt);
             Raise(FrameStarting);
 
             RunPendingStarts();
-            float fixedStep = Time.fixedDeltaTime;
+            float fixedStep = Time.FixedStep;
             s_FixedAccumulator += Time.s_DeltaTime;
             while (fixedStep > 0f && s_FixedAccumulator >= fixedStep - 1E-7)
             {
@@ -156,11 +155,11 @@ namespace UnityEngine
             s_FixedAccumulator = 0.0;
             s_PendingOwner = null;
 
-            Time.ResetClock();
-            Input.ResetState();
+            Time.Reset();
+            Input.Reset();
             Cursor.visible = true;
-            Resources.ResetState();
-            Random.InitState(Random.DefaultSeed);
+            Resources.s_Loaded.Clear();
+            Random.Reset();
 
             Raise(Resetting);
             QuitRequested = false;
@@ -308,6 +307,8 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a message; an exception is logged (as Unity does) and the frame goes on.</summary>
+        internal static object Call(object target, string name) => Call(target, FindNamedMethod(target.GetType(), name));
+
         internal static object Call(object target, MethodInfo method)
         {
             if (method == null)

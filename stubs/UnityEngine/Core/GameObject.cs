@@ -157,7 +157,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in componentType.GetCustomAttributes<RequireComponent>(true))
             {
-                foreach (Type needed in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                foreach (Type needed in new Type[] { req.m_Type })
                 {
                     if (needed != null && GetComponent(needed) == null)
                     {

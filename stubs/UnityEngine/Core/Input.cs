@@ -1,91 +1,45 @@
-// Stand-in for Unity's engine (UnityEngine): Input (mouse and keys set by the host), Cursor, Screen and QualitySettings.
-using System.Collections.Generic;
+// Stand-in for Unity's engine (UnityEngine): Input (the mouse set by the host), Cursor, Screen and QualitySettings.
+using System;
 
 namespace UnityEngine
 {
     public static class Input
     {
-        private const int MouseButtons = 7;
-        private static Vector3 s_MousePosition;
-        private static readonly bool[] s_MouseHeld = new bool[MouseButtons];
-        private static readonly int[] s_MouseDownFrame = NewFrames();
-        private static readonly Dictionary<KeyCode, int> s_KeyUpFrame = new Dictionary<KeyCode, int>();
+        static readonly bool[] s_Held = new bool[7];
+        static readonly int[] s_DownFrame = { -1, -1, -1, -1, -1, -1, -1 };
 
-        private static int[] NewFrames()
-        {
-            int[] frames = new int[MouseButtons];
-            for (int i = 0; i < frames.Length; i++)
-            {
-                frames[i] = -1;
-            }
-            return frames;
-        }
-
-        public static Vector3 mousePosition
-        {
-            get { return s_MousePosition; }
-        }
-
+        public static Vector3 mousePosition { get; private set; }
         public static bool multiTouchEnabled { get; set; }
 
         /// <summary>True while the host holds the button down.</summary>
-        public static bool GetMouseButton(int button)
-        {
-            return button >= 0 && button < MouseButtons && s_MouseHeld[button];
-        }
+        public static bool GetMouseButton(int button) => (uint)button < 7 && s_Held[button];
 
         /// <summary>True only during the frame that follows the press.</summary>
-        public static bool GetMouseButtonDown(int button)
-        {
-            return button >= 0 && button < MouseButtons && s_MouseDownFrame[button] == Time.frameCount;
-        }
+        public static bool GetMouseButtonDown(int button) => (uint)button < 7 && s_DownFrame[button] == Time.frameCount;
 
-        /// <summary>True only during the frame that follows the release.</summary>
-        public static bool GetKeyUp(KeyCode key)
-        {
-            int frame;
-            return s_KeyUpFrame.TryGetValue(key, out frame) && frame == Time.frameCount;
-        }
+        /// <summary>The host has no keyboard: no key is ever released.</summary>
+        public static bool GetKeyUp(KeyCode key) => false;
 
-        // ----- Host side -----
-
-        public static void SetMousePosition(Vector3 position)
-        {
-            s_MousePosition = position;
-        }
+        public static void SetMousePosition(Vector3 position) => mousePosition = position;
 
         /// <summary>Presses (down) or releases a mouse button before the next frame runs.</summary>
         public static void SetMouseButton(int button, bool down)
         {
-            if (button < 0 || button >= MouseButtons)
+            if ((uint)button < 7)
             {
-                return;
-            }
-            if (down && !s_MouseHeld[button])
-            {
-                s_MouseDownFrame[button] = Time.frameCount + 1;
-            }
-            s_MouseHeld[button] = down;
-        }
-
-        /// <summary>Presses (down) or releases a key before the next frame runs.</summary>
-        public static void SetKey(KeyCode key, bool down)
-        {
-            if (!down)
-            {
-                s_KeyUpFrame[key] = Time.frameCount + 1;
+                if (down && !s_Held[button])
+                {
+                    s_DownFrame[button] = Time.frameCount + 1;
+                }
+                s_Held[button] = down;
             }
         }
 
-        internal static void ResetState()
+        internal static void Reset()
         {
-            s_MousePosition = Vector3.zero;
-            for (int i = 0; i < MouseButtons; i++)
-            {
-                s_MouseHeld[i] = false;
-                s_MouseDownFrame[i] = -1;
-            }
-            s_KeyUpFrame.Clear();
+            mousePosition = Vector3.zero;
+            Array.Clear(s_Held);
+            Array.Fill(s_DownFrame, -1);
             multiTouchEnabled = false;
         }
     }
@@ -97,24 +51,17 @@ namespace UnityEngine
 
     public static class Screen
     {
-        /// <summary>Screen size in pixels; the host may change it.</summary>
-        public static int width { get; set; } = 1920;
-        public static int height { get; set; } = 1080;
+        public static int width => 1920;
+        public static int height => 1080;
     }
 
     public static class QualitySettings
     {
-        private static int s_Level = 3;
+        static int s_Level = 3;
 
         /// <summary>0 is the lowest level; the host sets it before building the scene.</summary>
-        public static int GetQualityLevel()
-        {
-            return s_Level;
-        }
+        public static int GetQualityLevel() => s_Level;
 
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true)
-        {
-            s_Level = index < 0 ? 0 : index;
-        }
+        public static void SetQualityLevel(int index) => s_Level = Math.Max(0, index);
     }
 }

@@ -5,12 +5,9 @@ using System.Globalization;
 namespace UnityEngine
 {
     [Serializable]
-    public struct Quaternion : IEquatable<Quaternion>
+    public struct Quaternion
     {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
+        public float x, y, z, w;
 
         public Quaternion(float x, float y, float z, float w)
         {
@@ -20,21 +17,15 @@ namespace UnityEngine
             this.w = w;
         }
 
-        public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
+        public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
 
-        public static float Dot(Quaternion a, Quaternion b)
-        {
-            return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-        }
+        static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-        public static Quaternion operator *(Quaternion a, Quaternion b)
-        {
-            return new Quaternion(
-                a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
-                a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
-                a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
-                a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-        }
+        public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
+            a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+            a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+            a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+            a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
 
         public static Vector3 operator *(Quaternion q, Vector3 v)
         {
@@ -48,96 +39,56 @@ namespace UnityEngine
                 v.z + q.w * tz + (q.x * ty - q.y * tx));
         }
 
-        public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-        public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
-
-        public Quaternion normalized { get { return Normalize(this); } }
-
         public static Quaternion Normalize(Quaternion q)
         {
             float mag = (float)Math.Sqrt(Dot(q, q));
-            if (mag < Mathf.Epsilon)
-            {
-                return identity;
-            }
-            return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
+            return mag < Mathf.Epsilon ? identity : new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
         }
 
-        public static Quaternion Inverse(Quaternion rotation)
+        public static Quaternion Inverse(Quaternion q)
         {
-            float sqr = Dot(rotation, rotation);
-            if (sqr < Mathf.Epsilon)
-            {
-                return identity;
-            }
-            return new Quaternion(-rotation.x / sqr, -rotation.y / sqr, -rotation.z / sqr, rotation.w / sqr);
+            float sqr = Dot(q, q);
+            return sqr < Mathf.Epsilon ? identity : new Quaternion(-q.x / sqr, -q.y / sqr, -q.z / sqr, q.w / sqr);
         }
 
         /// <summary>Rotation of z degrees about z, then x about x, then y about y.</summary>
         public static Quaternion Euler(float x, float y, float z)
         {
-            double hx = x * Mathf.Deg2Rad * 0.5;
-            double hy = y * Mathf.Deg2Rad * 0.5;
-            double hz = z * Mathf.Deg2Rad * 0.5;
-            Quaternion qx = new Quaternion((float)Math.Sin(hx), 0f, 0f, (float)Math.Cos(hx));
-            Quaternion qy = new Quaternion(0f, (float)Math.Sin(hy), 0f, (float)Math.Cos(hy));
-            Quaternion qz = new Quaternion(0f, 0f, (float)Math.Sin(hz), (float)Math.Cos(hz));
-            return qy * qx * qz;
+            double hx = x * Mathf.Deg2Rad * 0.5, hy = y * Mathf.Deg2Rad * 0.5, hz = z * Mathf.Deg2Rad * 0.5;
+            return new Quaternion(0f, (float)Math.Sin(hy), 0f, (float)Math.Cos(hy))
+                * new Quaternion((float)Math.Sin(hx), 0f, 0f, (float)Math.Cos(hx))
+                * new Quaternion(0f, 0f, (float)Math.Sin(hz), (float)Math.Cos(hz));
         }
 
-        public static Quaternion Euler(Vector3 euler)
-        {
-            return Euler(euler.x, euler.y, euler.z);
-        }
+        public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
 
         public Vector3 eulerAngles
         {
-            get { return ToEuler(this); }
-            set { this = Euler(value); }
+            get
+            {
+                Quaternion q = Normalize(this);
+                double m00 = 1.0 - 2.0 * (q.y * q.y + q.z * q.z);
+                double m02 = 2.0 * (q.x * q.z + q.w * q.y);
+                double m10 = 2.0 * (q.x * q.y + q.w * q.z);
+                double m11 = 1.0 - 2.0 * (q.x * q.x + q.z * q.z);
+                double m12 = 2.0 * (q.y * q.z - q.w * q.x);
+                double m20 = 2.0 * (q.x * q.z - q.w * q.y);
+                double m22 = 1.0 - 2.0 * (q.x * q.x + q.y * q.y);
+                double sx = Math.Max(-1.0, Math.Min(1.0, -m12));
+                // At gimbal lock all of the remaining turn is put on y.
+                bool locked = !(Math.Abs(sx) < 0.9999999);
+                return new Vector3(Degrees(Math.Asin(sx)), Degrees(locked ? Math.Atan2(-m20, m00) : Math.Atan2(m02, m22)), Degrees(locked ? 0.0 : Math.Atan2(m10, m11)));
+            }
         }
 
-        private static Vector3 ToEuler(Quaternion q)
+        static float Degrees(double radians)
         {
-            q = Normalize(q);
-            double m00 = 1.0 - 2.0 * (q.y * q.y + q.z * q.z);
-            double m02 = 2.0 * (q.x * q.z + q.w * q.y);
-            double m10 = 2.0 * (q.x * q.y + q.w * q.z);
-            double m11 = 1.0 - 2.0 * (q.x * q.x + q.z * q.z);
-            double m12 = 2.0 * (q.y * q.z - q.w * q.x);
-            double m20 = 2.0 * (q.x * q.z - q.w * q.y);
-            double m22 = 1.0 - 2.0 * (q.x * q.x + q.y * q.y);
-
-            double sx = Math.Max(-1.0, Math.Min(1.0, -m12));
-            double ax = Math.Asin(sx);
-            double ay;
-            double az;
-            if (Math.Abs(sx) < 0.9999999)
-            {
-                ay = Math.Atan2(m02, m22);
-                az = Math.Atan2(m10, m11);
-            }
-            else
-            {
-                // Gimbal lock: all of the remaining turn is put on y.
-                ay = Math.Atan2(-m20, m00);
-                az = 0.0;
-            }
-            return new Vector3(WrapDegrees(ax), WrapDegrees(ay), WrapDegrees(az));
-        }
-
-        private static float WrapDegrees(double radians)
-        {
-            double d = radians * (180.0 / Math.PI);
-            d %= 360.0;
+            double d = radians * (180.0 / Math.PI) % 360.0;
             if (d < 0.0)
             {
                 d += 360.0;
             }
-            if (d >= 359.99995)
-            {
-                d = 0.0;
-            }
-            return (float)d;
+            return d >= 359.99995 ? 0f : (float)d;
         }
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)
@@ -152,16 +103,7 @@ namespace UnityEngine
             return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
         }
 
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return dot > 0.999999f ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
-        }
-
-        public static Quaternion LookRotation(Vector3 forward)
-        {
-            return LookRotation(forward, Vector3.up);
-        }
+        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
@@ -178,56 +120,35 @@ namespace UnityEngine
             }
             r = r.normalized;
             Vector3 u = Vector3.Cross(f, r);
-            return FromBasis(r, u, f);
-        }
-
-        /// <summary>Quaternion of the rotation matrix whose columns are right, up and forward.</summary>
-        private static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)
-        {
-            double m00 = r.x, m01 = u.x, m02 = f.x;
-            double m10 = r.y, m11 = u.y, m12 = f.y;
-            double m20 = r.z, m21 = u.z, m22 = f.z;
-            double trace = m00 + m11 + m22;
-            double qx, qy, qz, qw;
+            // The quaternion of the rotation matrix whose columns are r, u and f.
+            double m00 = r.x, m01 = u.x, m02 = f.x, m10 = r.y, m11 = u.y, m12 = f.y, m20 = r.z, m21 = u.z, m22 = f.z;
+            double trace = m00 + m11 + m22, s, qx, qy, qz, qw;
             if (trace > 0.0)
             {
-                double s = Math.Sqrt(trace + 1.0) * 2.0;
-                qw = 0.25 * s;
-                qx = (m21 - m12) / s;
-                qy = (m02 - m20) / s;
-                qz = (m10 - m01) / s;
+                s = Math.Sqrt(trace + 1.0) * 2.0;
+                (qx, qy, qz, qw) = ((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25 * s);
             }
             else if (m00 > m11 && m00 > m22)
             {
-                double s = Math.Sqrt(1.0 + m00 - m11 - m22) * 2.0;
-                qw = (m21 - m12) / s;
-                qx = 0.25 * s;
-                qy = (m01 + m10) / s;
-                qz = (m02 + m20) / s;
+                s = Math.Sqrt(1.0 + m00 - m11 - m22) * 2.0;
+                (qx, qy, qz, qw) = (0.25 * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s);
             }
             else if (m11 > m22)
             {
-                double s = Math.Sqrt(1.0 + m11 - m00 - m22) * 2.0;
-                qw = (m02 - m20) / s;
-                qx = (m01 + m10) / s;
-                qy = 0.25 * s;
-                qz = (m12 + m21) / s;
+                s = Math.Sqrt(1.0 + m11 - m00 - m22) * 2.0;
+                (qx, qy, qz, qw) = ((m01 + m10) / s, 0.25 * s, (m12 + m21) / s, (m02 - m20) / s);
             }
             else
             {
-                double s = Math.Sqrt(1.0 + m22 - m00 - m11) * 2.0;
-                qw = (m10 - m01) / s;
-                qx = (m02 + m20) / s;
-                qy = (m12 + m21) / s;
-                qz = 0.25 * s;
+                s = Math.Sqrt(1.0 + m22 - m00 - m11) * 2.0;
+                (qx, qy, qz, qw) = ((m02 + m20) / s, (m12 + m21) / s, 0.25 * s, (m10 - m01) / s);
             }
             return Normalize(new Quaternion((float)qx, (float)qy, (float)qz, (float)qw));
         }
 
         public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
         {
-            Vector3 a = fromDirection.normalized;
-            Vector3 b = toDirection.normalized;
+            Vector3 a = fromDirection.normalized, b = toDirection.normalized;
             if (a.sqrMagnitude < Mathf.Epsilon || b.sqrMagnitude < Mathf.Epsilon)
             {
                 return identity;
@@ -241,11 +162,7 @@ namespace UnityEngine
             {
                 // Opposite directions: half a turn about any axis perpendicular to a.
                 Vector3 axis = Vector3.Cross(Vector3.right, a);
-                if (axis.sqrMagnitude < 1E-06f)
-                {
-                    axis = Vector3.Cross(Vector3.up, a);
-                }
-                return AngleAxis(180f, axis);
+                return AngleAxis(180f, axis.sqrMagnitude < 1E-06f ? Vector3.Cross(Vector3.up, a) : axis);
             }
             Vector3 c = Vector3.Cross(a, b);
             return Normalize(new Quaternion(c.x, c.y, c.z, 1f + dot));
@@ -253,11 +170,7 @@ namespace UnityEngine
 
         public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
         {
-            return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
+            t = Mathf.Clamp01(t);
             float dot = Dot(a, b);
             if (dot < 0f)
             {
@@ -266,58 +179,15 @@ namespace UnityEngine
             }
             if (dot > 0.9995f)
             {
-                return LerpUnclamped(a, b, t);
+                return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
             }
-            double theta = Math.Acos(Math.Min(dot, 1f));
-            double sinTheta = Math.Sin(theta);
-            float wa = (float)(Math.Sin((1.0 - t) * theta) / sinTheta);
-            float wb = (float)(Math.Sin(t * theta) / sinTheta);
-            return Normalize(new Quaternion(
-                a.x * wa + b.x * wb,
-                a.y * wa + b.y * wb,
-                a.z * wa + b.z * wb,
-                a.w * wa + b.w * wb));
+            double theta = Math.Acos(Math.Min(dot, 1f)), sinTheta = Math.Sin(theta);
+            float wa = (float)(Math.Sin((1.0 - t) * theta) / sinTheta), wb = (float)(Math.Sin(t * theta) / sinTheta);
+            return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
         }
 
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-        {
-            return LerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        private static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            if (Dot(a, b) < 0f)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            }
-            return Normalize(new Quaternion(
-                a.x + (b.x - a.x) * t,
-                a.y + (b.y - a.y) * t,
-                a.z + (b.z - a.z) * t,
-                a.w + (b.w - a.w) * t));
-        }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f)
-            {
-                return to;
-            }
-            return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
-        }
-
-        public bool Equals(Quaternion other)
-        {
-            return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-        }
-
-        public override bool Equals(object other) { return other is Quaternion && Equals((Quaternion)other); }
-        public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
-        }
+        public override bool Equals(object other) => other is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
+        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
     }
 }

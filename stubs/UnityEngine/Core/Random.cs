@@ -5,44 +5,25 @@ namespace UnityEngine
 {
     public static class Random
     {
-        internal const int DefaultSeed = 0;
-        private static System.Random s_Rng = new System.Random(DefaultSeed);
+        static System.Random s_Rng = new System.Random(0);
 
-        public static void InitState(int seed)
-        {
-            s_Rng = new System.Random(seed);
-        }
+        internal static void Reset() => s_Rng = new System.Random(0);
 
         /// <summary>A float in [0, 1].</summary>
-        public static float value { get { return (float)s_Rng.NextDouble(); } }
+        public static float value => (float)s_Rng.NextDouble();
 
         /// <summary>A float between min and max (both included).</summary>
-        public static float Range(float min, float max)
-        {
-            return min + (max - min) * (float)s_Rng.NextDouble();
-        }
+        public static float Range(float min, float max) => min + (max - min) * (float)s_Rng.NextDouble();
 
         /// <summary>An int from min (included) to max (excluded); min when they are equal.</summary>
-        public static int Range(int min, int max)
-        {
-            if (min == max)
-            {
-                return min;
-            }
-            if (min > max)
-            {
-                return s_Rng.Next(max + 1, min + 1);
-            }
-            return s_Rng.Next(min, max);
-        }
+        public static int Range(int min, int max) => min == max ? min : min > max ? s_Rng.Next(max + 1, min + 1) : s_Rng.Next(min, max);
 
         /// <summary>A point inside the circle of radius 1.</summary>
         public static Vector2 insideUnitCircle
         {
             get
             {
-                double angle = s_Rng.NextDouble() * Math.PI * 2.0;
-                double radius = Math.Sqrt(s_Rng.NextDouble());
+                double angle = s_Rng.NextDouble() * Math.PI * 2.0, radius = Math.Sqrt(s_Rng.NextDouble());
                 return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
             }
         }
@@ -54,10 +35,7 @@ namespace UnityEngine
             {
                 while (true)
                 {
-                    Vector3 p = new Vector3(
-                        (float)(s_Rng.NextDouble() * 2.0 - 1.0),
-                        (float)(s_Rng.NextDouble() * 2.0 - 1.0),
-                        (float)(s_Rng.NextDouble() * 2.0 - 1.0));
+                    Vector3 p = new Vector3((float)(s_Rng.NextDouble() * 2.0 - 1.0), (float)(s_Rng.NextDouble() * 2.0 - 1.0), (float)(s_Rng.NextDouble() * 2.0 - 1.0));
                     if (p.sqrMagnitude <= 1f)
                     {
                         return p;

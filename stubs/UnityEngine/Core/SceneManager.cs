@@ -1,17 +1,8 @@
 // Stand-in for Unity's engine (UnityEngine.SceneManagement): the one scene the host builds in code.
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
-    }
-
+    /// <summary>The scripts only name the namespace; the host builds the one scene.</summary>
     public static class SceneManager
     {
-        public static Scene GetActiveScene()
-        {
-            return new Scene { name = "Main", buildIndex = 0 };
-        }
     }
 }

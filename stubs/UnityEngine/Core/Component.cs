@@ -6,157 +6,62 @@ namespace UnityEngine
 {
     public class Component : Object
     {
-        internal GameObject m_GameObject;
-
+        // Set while AddComponent or Instantiate builds the component, so constructors can see it.
+        internal GameObject m_GameObject = EngineHost.s_PendingOwner;
         // Lifecycle state, kept by EngineHost.
-        internal bool m_Awoken;
-        internal bool m_EnabledCalled;
-        internal bool m_Started;
-        internal bool m_StartQueued;
-        internal bool m_Ticker;
-        internal int m_RunningCoroutines;
+        internal bool m_Awoken, m_EnabledCalled, m_Started, m_StartQueued;
 
-        public Component()
-        {
-            // Set while AddComponent or Instantiate builds the component, so constructors can see it.
-            m_GameObject = EngineHost.s_PendingOwner;
-        }
+        public GameObject gameObject => m_GameObject;
+        public Transform transform => m_GameObject != null ? m_GameObject.m_Transform : null;
 
-        public GameObject gameObject
-        {
-            get { return m_GameObject; }
-        }
+        public T GetComponent<T>() => m_GameObject.GetComponent<T>();
+        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
 
-        public Transform transform
-        {
-            get { return m_GameObject != null ? m_GameObject.m_Transform : null; }
-        }
-
-        internal override string GetName()
-        {
-            return m_GameObject != null ? m_GameObject.name : base.GetName();
-        }
-
-        internal override void SetName(string value)
-        {
-            if (m_GameObject != null)
-            {
-                m_GameObject.name = value;
-            }
-            else
-            {
-                base.SetName(value);
-            }
-        }
-
-        public string tag
-        {
-            get { return m_GameObject.tag; }
-            set { m_GameObject.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return m_GameObject.CompareTag(tag);
-        }
-
-        /// <summary>Enabled flag as the lifecycle sees it (always true for components that are not Behaviours).</summary>
-        internal virtual bool EnabledFlag
-        {
-            get { return true; }
-        }
-
-        public T GetComponent<T>()
-        {
-            return m_GameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return m_GameObject.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return m_GameObject.GetComponents<T>();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return m_GameObject.GetComponents(type);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            return m_GameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            return m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
+        /// <summary>This object first, then each parent. Without includeInactive, inactive objects are skipped.</summary>
         public T GetComponentInParent<T>(bool includeInactive = false)
         {
-            return m_GameObject.GetComponentInParent<T>(includeInactive);
+            for (Transform t = transform; t != null; t = t.m_Parent)
+            {
+                T found = includeInactive || t.m_GameObject.activeInHierarchy ? t.m_GameObject.GetComponent<T>() : default;
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return default;
         }
     }
 
     public class Behaviour : Component
     {
-        private bool m_Enabled = true;
+        internal bool m_Enabled = true;
 
         /// <summary>Turning it off sends OnDisable, turning it on sends OnEnable (when the object is active).</summary>
         public bool enabled
         {
-            get { return m_Enabled; }
+            get => m_Enabled;
             set
             {
-                if (m_Enabled == value)
+                if (m_Enabled != value)
                 {
-                    return;
-                }
-                m_Enabled = value;
-                if (m_GameObject != null && !m_Destroyed)
-                {
+                    m_Enabled = value;
                     EngineHost.SyncComponent(this);
                 }
             }
-        }
-
-        internal override bool EnabledFlag
-        {
-            get { return m_Enabled; }
-        }
-
-        internal void SetEnabledSilently(bool value)
-        {
-            m_Enabled = value;
-        }
-
-        public bool isActiveAndEnabled
-        {
-            get { return m_EnabledCalled && !m_Destroyed; }
         }
     }
 
     public class MonoBehaviour : Behaviour
     {
         /// <summary>Calls the named method after time seconds of scaled time.</summary>
-        public void Invoke(string methodName, float time)
-        {
-            EngineHost.AddInvoke(this, methodName, time);
-        }
+        public void Invoke(string methodName, float time) => EngineHost.s_Invokes.Add((this, methodName, Time.s_Time + Math.Max(0f, time)));
 
         /// <summary>Runs the routine up to its first yield now, the rest in later frames.
         /// It stops when this object is deactivated or destroyed.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            if (routine == null)
-            {
-                Debug.LogError("StartCoroutine: routine is null.");
-                return null;
-            }
             if (m_Destroyed || m_GameObject == null || !m_GameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
@@ -164,66 +69,32 @@ namespace UnityEngine
             }
             return EngineHost.StartCoroutine(this, routine);
         }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            EngineHost.StopCoroutine(this, routine, null);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            EngineHost.StopCoroutine(this, null, routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            EngineHost.StopAllCoroutines(this);
-        }
     }
 
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject
         {
-            return (T)CreateInstance(typeof(T));
-        }
-
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            ScriptableObject instance = (ScriptableObject)Activator.CreateInstance(type, true);
-            EngineHost.SendScriptableCreated(instance);
+            T instance = (T)Activator.CreateInstance(typeof(T), true);
+            EngineHost.Call(instance, "Awake");
+            EngineHost.Call(instance, "OnEnable");
             return instance;
         }
     }
 
-    public class YieldInstruction
-    {
-    }
-
     /// <summary>Suspends a coroutine for the given seconds of scaled time.</summary>
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds(float seconds)
     {
-        internal float m_Seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            m_Seconds = seconds;
-        }
+        internal readonly float m_Seconds = seconds;
     }
 
-    /// <summary>A running coroutine; yielding it waits until it ends.</summary>
-    public sealed class Coroutine : YieldInstruction
+    /// <summary>A running coroutine: it resumes once frameCount reaches m_WaitFrame and time m_WaitUntil.</summary>
+    public sealed class Coroutine
     {
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Routine;
-        internal System.Collections.Generic.List<IEnumerator> m_Stack = new System.Collections.Generic.List<IEnumerator>();
         internal bool m_Done;
         internal int m_WaitFrame;
         internal double m_WaitUntil;
-        internal Coroutine m_WaitFor;
-
-        internal Coroutine()
-        {
-        }
     }
 }

@@ -8,19 +8,12 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    /// <summary>
-    /// Instantiate: the hierarchy is rebuilt with a fresh instance of each component (field initializers
-    /// run), then the serialized fields are copied: public or [SerializeField] instance fields (base
-    /// classes included) that are not [NonSerialized] or readonly, of a type Unity can serialize
-    /// (values, strings, enums, engine structs, objects, arrays and List&lt;T&gt;, [Serializable] classes and
-    /// structs). Delegates, dictionaries, interfaces and unmarked classes keep their fresh values.
-    /// References to objects inside the copied hierarchy point at their copies.
-    /// </summary>
+    /// <summary>Fresh components (field initializers run), then their serialized fields copied; references
+    /// into the copied hierarchy point at the copies, other fields keep their fresh values.</summary>
     internal static class Cloner
     {
         const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        static readonly Type[] s_CoreTypes = { typeof(object), typeof(ValueType), typeof(Object), typeof(Component), typeof(Behaviour),
-            typeof(MonoBehaviour), typeof(ScriptableObject), typeof(Transform), typeof(RectTransform) };
+        static readonly Type[] s_CoreTypes = { typeof(object), typeof(ValueType), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour) };
         static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
 
         /// <summary>Copies a GameObject, or a component's GameObject (returning the component's copy).</summary>
@@ -129,7 +122,7 @@ namespace UnityEngine
             return target;
         }
 
-        /// <summary>The fields Instantiate copies for a type, base types included.</summary>
+        /// <summary>The public or [SerializeField] fields of a type and its bases, not readonly or [NonSerialized], of a type Unity serializes.</summary>
         static FieldInfo[] FieldsOf(Type type)
         {
             if (!s_Fields.TryGetValue(type, out FieldInfo[] fields))
@@ -147,7 +140,7 @@ namespace UnityEngine
 
         static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
 
-        /// <summary>Whether a field of this type is one Unity's serializer would keep.</summary>
+        /// <summary>Values, strings, objects, arrays and lists of those, engine structs, [Serializable] classes and structs.</summary>
         static bool IsCopyable(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
             || (t.IsArray ? t.GetArrayRank() == 1 && IsElementCopyable(t.GetElementType())
             : IsList(t) ? IsElementCopyable(t.GetGenericArguments()[0])

@@ -4,7 +4,6 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-    [Serializable]
     public struct Color
     {
         public float r, g, b, a;

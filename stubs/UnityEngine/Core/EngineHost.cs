@@ -25,7 +25,7 @@ namespace UnityEngine
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly string[] s_TickMessages = { "FixedUpdate", "Update", "LateUpdate", "OnPostRender" };
-        static readonly Type[] s_EngineBases = { typeof(object), typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject) };
+        static readonly Type[] s_EngineBases = { typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject) };
         static double s_FixedAccumulator;
 
         /// <summary>Runs one frame of 1/60 s (unscaled).</summary>
@@ -48,6 +48,7 @@ namespace UnityEngine
             RunTick("LateUpdate");
             Raise(LateUpdating);
             RunTick("OnPostRender");
+            // The project destroys only GameObjects; anything else is just marked destroyed.
             while (s_DestroyQueue.Count > 0)
             {
                 Object[] batch = s_DestroyQueue.ToArray();
@@ -110,17 +111,8 @@ namespace UnityEngine
             QuitRequested = false;
         }
 
-        /// <summary>Live GameObjects in creation order (objects created meanwhile are not visited).</summary>
-        internal static IEnumerable<GameObject> LiveGameObjects()
-        {
-            for (int i = 0, count = s_Objects.Count; i < count && i < s_Objects.Count; i++)
-            {
-                if (!s_Objects[i].m_Destroyed)
-                {
-                    yield return s_Objects[i];
-                }
-            }
-        }
+        /// <summary>Live GameObjects in creation order.</summary>
+        internal static IEnumerable<GameObject> LiveGameObjects() => s_Objects.Where(go => !go.m_Destroyed);
 
         /// <summary>A new component of that type on owner (its constructor sees owner as gameObject).</summary>
         internal static Component NewComponent(Type type, GameObject owner)

@@ -3,13 +3,11 @@ namespace UnityEngine
 {
     public enum HideFlags
     {
-        None = 0,
         HideAndDontSave = 61
     }
 
     public enum KeyCode
     {
-        None = 0,
         Space = 32,
         B = 98,
         C = 99,

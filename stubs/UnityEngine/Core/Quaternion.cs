@@ -4,7 +4,6 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-    [Serializable]
     public struct Quaternion
     {
         public float x, y, z, w;

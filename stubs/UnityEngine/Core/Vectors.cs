@@ -4,7 +4,6 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-    [Serializable]
     public struct Vector2
     {
         public float x, y;
@@ -26,7 +25,6 @@ namespace UnityEngine
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
     }
 
-    [Serializable]
     public struct Vector3
     {
         public float x, y, z;
@@ -94,7 +92,6 @@ namespace UnityEngine
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
     }
 
-    [Serializable]
     public struct Vector4
     {
         public float x, y, z, w;

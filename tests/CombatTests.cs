@@ -21,6 +21,7 @@ public class CombatTests
             .First(d => Get.ClearViewTo(player.transform.position.Above(0.55f), player.transform.position.Above(0.55f) + d * 6, 1 << Scene.WallLayer));
         ActorHealth enemy = GameManager.instance.SpawnEnemy(EnemyPrefab, player.transform.position + side * 5).GetComponent<ActorHealth>();
         enemy.transform.rotation = Quaternion.LookRotation(-side);
+        enemy.GetComponent<ActorAIHelper>().myEnemy = player;
         PlayerStats stats = PlayerStats.myPlayerStats;
 
         game.Execute("wait 3");

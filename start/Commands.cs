@@ -162,7 +162,7 @@ public class Commands
         string value = parts.Length > 1 ? parts[1] : string.Empty;
         foreach (Component component in target.GetComponents<Component>())
         {
-            FieldInfo field = FindField(component.GetType(), parts[0]);
+            FieldInfo field = Inspector.Field(component.GetType(), parts[0]);
             if (field == null) continue;
             object converted = typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)
                 ? Resources.Load(value)
@@ -173,15 +173,6 @@ public class Commands
         throw new ArgumentException(target.name + " has no field " + parts[0]);
     }
 
-    static FieldInfo FindField(Type type, string name)
-    {
-        for (; type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null) return field;
-        }
-        return null;
-    }
 
     /// <summary>
     /// Presses an [Inspector] method's button.

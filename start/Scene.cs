@@ -239,12 +239,7 @@ public static partial class Scene
         menu.selectedColor = new Color(1f, 0.72f, 0.29f, 1f);
         foreach (string name in new[] { "Resume", "QuitToMenu" })
         {
-            GameObject button = Child(name + "Button", pause, new Vector3(0, -60 * menu.buttons.Count, 0));
-            button.AddComponent<TextMeshProUGUI>().text = "{" + name.ToUpperInvariant() + "}";
-            button.AddComponent<LocalizationUpdateText>();
-            MenuButtonResumePause resume = button.AddComponent<MenuButtonResumePause>();
-            resume.quitToMenu = name == "QuitToMenu";
-            menu.buttons.Add(resume);
+            Entry<MenuButtonResumePause>(menu, pause, name + "Button", "{" + name.ToUpperInvariant() + "}").quitToMenu = name == "QuitToMenu";
         }
         return menu;
     }
@@ -404,12 +399,23 @@ public static partial class Scene
 
     static MenuButton Button(MenuController menu, string name, string text, UnityAction onClick)
     {
-        GameObject button = Child(name, menu.gameObject, new Vector3(0, -60 * menu.buttons.Count, 0));
-        button.AddComponent<TextMeshProUGUI>().text = text;
+        MenuButton button = Entry<MenuButton>(menu, menu.gameObject, name, text);
+        button.onClick.AddListener(onClick);
+        return button;
+    }
+
+    /// <summary>
+    /// A menu entry of the given kind under parent, laid out by its index in the menu.
+    /// </summary>
+    static T Entry<T>(MenuController menu, GameObject parent, string name, string text) where T : MenuButton
+    {
+        GameObject button = Child(name, parent, new Vector3(0, -60 * menu.buttons.Count, 0));
+        TextMeshProUGUI label = button.AddComponent<TextMeshProUGUI>();
+        label.text = text;
         button.AddComponent<LocalizationUpdateText>();
-        MenuButton menuButton = button.AddComponent<MenuButton>();
-        menuButton.onClick.AddListener(onClick);
-        menu.buttons.Add(menuButton);
-        return menuButton;
+        T entry = button.AddComponent<T>();
+        entry.textPro = label;
+        menu.buttons.Add(entry);
+        return entry;
     }
 }

@@ -116,21 +116,6 @@ public static partial class Scene
         return button.ColorPreview;
     }
 
-    /// <summary>
-    /// A menu entry of the given kind under parent, laid out by its index in the menu.
-    /// </summary>
-    static T Entry<T>(MenuController menu, GameObject parent, string name, string text) where T : MenuButton
-    {
-        GameObject button = Child(name, parent, new Vector3(0, -60 * menu.buttons.Count, 0));
-        TextMeshProUGUI label = button.AddComponent<TextMeshProUGUI>();
-        label.text = text;
-        button.AddComponent<LocalizationUpdateText>();
-        T entry = button.AddComponent<T>();
-        entry.textPro = label;
-        menu.buttons.Add(entry);
-        return entry;
-    }
-
     static void HexColor(ColorPicker picker, string text)
     {
         uint rgb;

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using Rotorz.Tile;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.EventSystems;
 using TMPro;
 
@@ -342,6 +343,85 @@ public class LevelEditor : MonoBehaviour
             int symmetryIndx = ((count / 2) - 1);
             return (symmetryIndx - diff);
         }
+    }
+
+    /// <summary>
+    /// The cell under the mouse comes from the editor camera's ray on the editor floor, except while
+    /// the pointer is over the UI or within 0.3 seconds of a dialog or dropdown change, and counts
+    /// for 0.3 seconds after the ray last found it. Preview 0 stands on that cell, 1 on its X mirror,
+    /// 2 on its Y mirror and 3 on its reversed cell, each shown when its symmetry is on. A press
+    /// marks the marquee's first corner; the release paints the rectangle up to the cell under the
+    /// mouse at each shown preview, skipping a one-cell repeat of the last paint.
+    /// </summary>
+    private void Update()
+    {
+        if (_brush == null || eventSystem.IsPointerOverGameObject() || !Get.IntervalElapsedSince(DialogManager.lastDialogTime, 0.3f))
+            return;
+
+        Ray ray = editorCamera.ScreenPointToRay(Input.mousePosition);
+        RaycastHit hit;
+        if (Physics.Raycast(ray.origin, ray.direction, out hit, Mathf.Infinity, editorFloorLayer))
+        {
+            index = _currentSystem.ClosestTileIndexFromWorld(hit.point);
+            lastTimeIndexed = Time.time;
+        }
+
+        if (Get.IntervalElapsedSince(lastTimeIndexed, 0.3f))
+            return;
+
+        int rotation = usingOrientedBrush ? currentRotation : 0;
+        bool[] shown = { true, symX, symY, symReverse };
+        int[] rotations = new int[positionShower.Length];
+        for (int i = 0; i < positionShower.Length; i++)
+        {
+            // X mirrors keep even rotations, Y mirrors keep odd ones, reversing turns by two.
+            rotations[i] = i == 0 ? rotation : getSymNumber(rotation, i == 3 ? 2 : 3, i != 1, isDiagonal(_brush));
+            positionShower[i].gameObject.SetActive(shown[i]);
+            positionShower[i].position = _currentSystem.WorldPositionFromTileIndex(Mirror(index, i));
+            positionShower[i].rotation = GetRotationFromNumber(rotations[i]);
+            positionShower[i].GetComponent<MeshFilter>().mesh = usingOrientedBrush ? VisualPreviewRotate : VisualPreview;
+        }
+
+        if (marqueeMode && Input.GetMouseButtonDown(0))
+        {
+            originalMarqueePosition = index;
+            doingMarquee = true;
+        }
+
+        bool held = doingMarquee && Input.GetMouseButton(0);
+        for (int i = 0; i < positionShower.Length; i++)
+        {
+            TileIndex a = Mirror(originalMarqueePosition, i), b = Mirror(index, i);
+            LineRenderer line = i == 0 ? lR : positionShowerLineRenderers[i];
+            line.positionCount = held && shown[i] ? 5 : 0;
+            line.SetPositions(new[] { a, new TileIndex(a.row, b.column), b, new TileIndex(b.row, a.column), a }.Select(_currentSystem.WorldPositionFromTileIndex).ToArray());
+        }
+
+        if (!doingMarquee || !Input.GetMouseButtonUp(0))
+            return;
+
+        doingMarquee = false;
+        if (originalMarqueePosition.Equals(index) && _lastPainted.Equals(index) && _lastPaintedRotation == rotation)
+            return;
+
+        SaveUndoCommand();
+        for (int i = 0; i < positionShower.Length; i++)
+        {
+            TileIndex a = Mirror(originalMarqueePosition, i), b = Mirror(index, i);
+            for (int row = Math.Min(a.row, b.row); shown[i] && row <= Math.Max(a.row, b.row); row++)
+                for (int column = Math.Min(a.column, b.column); column <= Math.Max(a.column, b.column); column++)
+                    _brush.PaintWithSimpleRotation(_currentSystem, row, column, rotations[i]);
+        }
+        _lastPainted = index;
+        _lastPaintedRotation = rotation;
+    }
+
+    /// <summary>
+    /// The cell that preview n stands on: bit 1 mirrors the column, bit 2 the row.
+    /// </summary>
+    TileIndex Mirror(TileIndex cell, int n)
+    {
+        return new TileIndex((n & 2) != 0 ? GetSymmetry(cell.row, true) : cell.row, (n & 1) != 0 ? GetSymmetry(cell.column) : cell.column);
     }
 
     private void LateUpdate()

@@ -42,7 +42,7 @@ public class Commands
                 case "press": Player.SetButton(words[1], true); EngineHost.Frame(); Player.SetButton(words[1], false); break;
                 case "hold": Player.SetButton(words[1], true); EngineHost.Run(Number(words[2])); Player.SetButton(words[1], false); break;
                 case "axis": Player.SetAxis(words[1], Number(words[2])); break;
-                case "mouse": Input.SetMousePosition(new Vector3(Number(words[1]), Number(words[2]), 0)); break;
+                case "mouse": Input.SetMousePosition(new Vector3(Number(words[1]), Number(words[2]), 0)); PointAt(null); break;
                 case "mousedown": Input.SetMouseButton((int)Number(words[1]), true); break;
                 case "mouseup": Input.SetMouseButton((int)Number(words[1]), false); break;
                 case "click": Click(Find(words[1])); break;
@@ -76,18 +76,43 @@ public class Commands
         return found;
     }
 
+    /// <summary>
+    /// Puts the pointer over a UI object (null: off the UI, where the mouse was moved).
+    /// </summary>
+    static void PointAt(GameObject target)
+    {
+        if (EventSystem.current != null) EventSystem.current.pointerOver = target;
+    }
+
+    /// <summary>
+    /// Runs one pointer handler; what it throws is logged and the program goes on, as in Unity.
+    /// </summary>
+    static void Handle(Action handler)
+    {
+        try
+        {
+            handler();
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+        }
+    }
+
     static void Click(GameObject target)
     {
+        PointAt(target);
         IPointerClickHandler[] handlers = target.GetComponents<IPointerClickHandler>();
-        foreach (IPointerClickHandler handler in handlers) handler.OnPointerClick(new PointerEventData(EventSystem.current));
+        foreach (IPointerClickHandler handler in handlers) Handle(() => handler.OnPointerClick(new PointerEventData(EventSystem.current)));
         UnityEngine.UI.Button button = target.GetComponent<UnityEngine.UI.Button>();
-        if (handlers.Length == 0 && button != null) button.onClick.Invoke();
+        if (handlers.Length == 0 && button != null) Handle(button.onClick.Invoke);
     }
 
     static void Hover(GameObject target)
     {
+        PointAt(target);
         foreach (IPointerEnterHandler handler in target.GetComponents<IPointerEnterHandler>())
-            handler.OnPointerEnter(new PointerEventData(EventSystem.current));
+            Handle(() => handler.OnPointerEnter(new PointerEventData(EventSystem.current)));
     }
 
     static void Type(GameObject target, string text)

@@ -8,13 +8,13 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The level editor's scene, as it ran in Unity's editor: the room's three tile systems and its
-/// style (for generated levels), the serializer with its brush database and generator, the editor,
-/// and its canvas: a button per brush, the symmetry dropdown and the buttons for fill, fill sides,
-/// undo, the rotations and the camera mode. Levels are saved in the project's Resources/Levels.
+/// style (for generated levels), the serializer with its brush database and generator, the editor
+/// with the floor under the grid that its mouse ray hits, and its canvas: a button per brush, the
+/// symmetry dropdown and the buttons for fill, fill sides, undo, the rotations and the camera mode. Levels are saved in the project's Resources/Levels.
 /// </summary>
 public static partial class Scene
 {
-    public const int EditorRows = 24, EditorColumns = 24;
+    public const int EditorRows = 24, EditorColumns = 24, EditorFloorLayer = 12;
 
     static partial void EditorScene()
     {
@@ -26,7 +26,7 @@ public static partial class Scene
         Root("EventSystem").AddComponent<EventSystem>();
         Root("ResourcesManager").AddComponent<ResourcesManager>().FaderManager = Fader();
 
-        SpawnableTile floor = Tile("FloorTile", false), wall = Tile("WallTile", true), spawn = Tile("Spawnpoint", false, typeof(SpawnPoint));
+        SpawnableTile floor = Tile("FloorTile", false), wall = Tile("WallTile", true), curve = Tile("CurvedWallTile", true), spawn = Tile("Spawnpoint", false, typeof(SpawnPoint));
         RoomTileSystems room = Root("Room").AddComponent<RoomTileSystems>();
         room.floorSystem = Grid("FloorSystem", room.gameObject);
         room.blockSystem = Grid("BlockSystem", room.gameObject);
@@ -44,13 +44,25 @@ public static partial class Scene
         serializer.runtimeDb = level.AddComponent<RuntimeBrushDatabase>();
         level.AddComponent<CelularAutomata>();
         LevelEditor editor = Root("LevelEditor").AddComponent<LevelEditor>();
+        editor.gameObject.AddComponent<LineRenderer>(); // the marquee's outline
+        editor.VisualPreview = new Mesh { name = "VisualPreview" };
+        editor.VisualPreviewRotate = new Mesh { name = "VisualPreviewRotate" };
+        editor.editorFloorLayer = 1 << EditorFloorLayer;
+        LayerMask.SetLayerName(EditorFloorLayer, "EditorFloor");
+        // The floor the mouse ray hits, its top level with the grid's cells, one cell wider on each side.
+        GameObject editorFloor = Root("EditorFloor");
+        editorFloor.layer = EditorFloorLayer;
+        BoxCollider floorBox = editorFloor.AddComponent<BoxCollider>();
+        floorBox.center = new Vector3(EditorColumns - 1, -0.5f, 1 - EditorRows);
+        floorBox.size = new Vector3(EditorColumns * 2 + 2, 1, EditorRows * 2 + 2);
 
         GameObject canvas = Root("EditorCanvas");
         var kinds = new[]
         {
-            (tile: floor, type: BrushTypes.Floor, guid: "3f6c1a52e0b94d7e8a1c5b2d9e4f7a10"),
-            (tile: wall, type: BrushTypes.Block, guid: "8b2e4d61c3a74f09b5d2e6a1c8f3b927"),
-            (tile: spawn, type: BrushTypes.Utils, guid: "c5d7a9e2b1f34c68a0e9d3b7f2a6c451"),
+            (tile: floor, type: BrushTypes.Floor, guid: "3f6c1a52e0b94d7e8a1c5b2d9e4f7a10", oriented: false),
+            (tile: wall, type: BrushTypes.Block, guid: "8b2e4d61c3a74f09b5d2e6a1c8f3b927", oriented: false),
+            (tile: curve, type: BrushTypes.Block, guid: "e41b7c93d2a84f56b0c8a5e7d1f92b36", oriented: true),
+            (tile: spawn, type: BrushTypes.Utils, guid: "c5d7a9e2b1f34c68a0e9d3b7f2a6c451", oriented: false),
         };
         RuntimeBrushRecord[] records = new RuntimeBrushRecord[kinds.Length];
         for (int i = 0; i < kinds.Length; i++)
@@ -63,7 +75,8 @@ public static partial class Scene
             Child("Icon", button.gameObject).AddComponent<Image>();
             button.mBrush = brush;
             button.mType = kinds[i].type;
-            button.isDefault = kinds[i].type == BrushTypes.Block;
+            button.isOriented = kinds[i].oriented;
+            button.isDefault = kinds[i].tile == wall;
         }
         Inspector.Set(serializer.runtimeDb, "_brushRecords", records);
 

@@ -80,6 +80,28 @@ public class EditorTests
     }
 
     [Fact]
+    public void TheMousePaintsRectanglesWithTheirMirrorsAndUndoTakesThemBack()
+    {
+        StringWriter output = new StringWriter();
+        Commands editor = new Commands(output, true);
+        TileSystem blocks = Object.FindObjectOfType<RoomTileSystems>().blockSystem;
+        Assert.Contains("Exception: System.NullReferenceException", Typed.Run(editor, output, "click FillButton"));
+
+        // Row 17, columns 5 to 8, and their X mirrors, columns 15 to 18.
+        Typed.Run(editor, output, "click SymmetryX", "wait 0.5", "mouse 700 300", "mousedown 0", "wait 0.1", "mouse 830 300", "wait 0.1", "mouseup 0", "wait 0.1");
+        Assert.Equal(8, Painted(blocks));
+        Assert.All(new[] { 5, 8, 15, 18 }, column => Assert.NotNull(blocks.GetTile(17, column)));
+
+        // The curved wall at row 5, column 20, turned once; its Y mirror at row 18 turned twice.
+        Typed.Run(editor, output, "click CurvedWallBrush", "click Rotation1Button", "click SymmetryY", "wait 0.5", "mouse 1300 800", "mousedown 0", "mouseup 0", "wait 0.1");
+        Assert.Equal(1, blocks.GetTile(5, 20).PaintedRotation);
+        Assert.Equal(2, blocks.GetTile(18, 20).PaintedRotation);
+        Typed.Run(editor, output, "wait 0.3", "click UndoButton");
+        Assert.Equal(8, Painted(blocks));
+        Assert.Null(blocks.GetTile(5, 20));
+    }
+
+    [Fact]
     public void SavedLevelsLoadBackAndFindBrushesByNameWhenTheGuidIsUnknown()
     {
         new Commands(TextWriter.Null, true);

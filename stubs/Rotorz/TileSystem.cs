@@ -80,6 +80,21 @@ namespace Rotorz.Tile
 
         bool InBounds(int row, int column) { return row >= 0 && column >= 0 && row < rowCount && column < columnCount; }
 
+        Vector3 LocalPosition(int row, int column) { return new Vector3(column * cellSize.x, 0f, -row * cellSize.z); }
+
+        /// <summary>The cell whose centre is nearest to the point, clamped to the system.</summary>
+        public TileIndex ClosestTileIndexFromWorld(Vector3 worldPoint)
+        {
+            Vector3 local = transform.InverseTransformPoint(worldPoint);
+            return new TileIndex(Mathf.Clamp((int)Math.Round(-local.z / cellSize.z), 0, rowCount - 1), Mathf.Clamp((int)Math.Round(local.x / cellSize.x), 0, columnCount - 1));
+        }
+
+        /// <summary>The world position of the cell's centre, where its object stands.</summary>
+        public Vector3 WorldPositionFromTileIndex(TileIndex index)
+        {
+            return transform.TransformPoint(LocalPosition(index.row, index.column));
+        }
+
         /// <summary>The painted tile, or null for an empty cell or one outside the system.</summary>
         public TileData GetTile(int row, int column)
         {
@@ -127,7 +142,7 @@ namespace Rotorz.Tile
             GameObject go = Instantiate(tile.brush.prefab);
             go.name = tile.brush.prefab.name;
             go.transform.SetParent(transform, false);
-            go.transform.localPosition = new Vector3(i % columnCount * cellSize.x, 0f, -(i / columnCount) * cellSize.z);
+            go.transform.localPosition = LocalPosition(i / columnCount, i % columnCount);
             go.transform.localRotation = Quaternion.Euler(0f, tile.Rotation * 90f, 0f);
             tile.gameObject = go;
         }

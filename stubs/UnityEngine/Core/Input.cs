@@ -6,7 +6,7 @@ namespace UnityEngine
     public static class Input
     {
         static readonly bool[] s_Held = new bool[7];
-        static readonly int[] s_DownFrame = { -1, -1, -1, -1, -1, -1, -1 };
+        static readonly int[] s_DownFrame = { -1, -1, -1, -1, -1, -1, -1 }, s_UpFrame = { -1, -1, -1, -1, -1, -1, -1 };
 
         public static Vector3 mousePosition { get; private set; }
         public static bool multiTouchEnabled { get; set; }
@@ -16,6 +16,9 @@ namespace UnityEngine
 
         /// <summary>True only during the frame that follows the press.</summary>
         public static bool GetMouseButtonDown(int button) => (uint)button < 7 && s_DownFrame[button] == Time.frameCount;
+
+        /// <summary>True only during the frame that follows the release.</summary>
+        public static bool GetMouseButtonUp(int button) => (uint)button < 7 && s_UpFrame[button] == Time.frameCount;
 
         /// <summary>The host has no keyboard: no key is ever released.</summary>
         public static bool GetKeyUp(KeyCode key) => false;
@@ -27,9 +30,9 @@ namespace UnityEngine
         {
             if ((uint)button < 7)
             {
-                if (down && !s_Held[button])
+                if (down != s_Held[button])
                 {
-                    s_DownFrame[button] = Time.frameCount + 1;
+                    (down ? s_DownFrame : s_UpFrame)[button] = Time.frameCount + 1;
                 }
                 s_Held[button] = down;
             }
@@ -40,6 +43,7 @@ namespace UnityEngine
             mousePosition = Vector3.zero;
             Array.Clear(s_Held);
             Array.Fill(s_DownFrame, -1);
+            Array.Fill(s_UpFrame, -1);
             multiTouchEnabled = false;
         }
     }

@@ -53,13 +53,13 @@ namespace UnityEngine
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 up => rotation * Vector3.up;
 
-        Vector3 TransformPoint(Vector3 p)
+        public Vector3 TransformPoint(Vector3 p)
         {
             p = localPosition + m_LocalRotation * Vector3.Scale(localScale, p);
             return m_Parent == null ? p : m_Parent.TransformPoint(p);
         }
 
-        Vector3 InverseTransformPoint(Vector3 p) =>
+        public Vector3 InverseTransformPoint(Vector3 p) =>
             Divide(Quaternion.Inverse(m_LocalRotation) * ((m_Parent == null ? p : m_Parent.InverseTransformPoint(p)) - localPosition), localScale);
 
         static Vector3 Divide(Vector3 v, Vector3 s) => new Vector3(s.x == 0f ? 0f : v.x / s.x, s.y == 0f ? 0f : v.y / s.y, s.z == 0f ? 0f : v.z / s.z);

@@ -57,6 +57,12 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
+        Vector3[] positions = new Vector3[0];
+
+        public int positionCount { get { return positions.Length; } set { System.Array.Resize(ref positions, value); } }
+
+        /// <summary>Sets the first positionCount points of the line.</summary>
+        public void SetPositions(Vector3[] points) { System.Array.Copy(points, positions, System.Math.Min(points.Length, positions.Length)); }
     }
 
     public class SpriteRenderer : Renderer

@@ -55,7 +55,12 @@ namespace UnityEngine.EventSystems
         /// <summary>The last event system enabled.</summary>
         public static EventSystem current { get; private set; }
 
+        /// <summary>Host: the UI object under the pointer, if any.</summary>
+        public GameObject pointerOver;
+
         void OnEnable() { current = this; }
+
+        public bool IsPointerOverGameObject() { return pointerOver != null; }
     }
 
     public class PointerEventData

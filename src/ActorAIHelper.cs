@@ -88,6 +88,9 @@ public sealed class ActorAIHelper : MonoBehaviour
         // A re-enabled actor must be seen again before its tree runs, because OnEnable disables
         // the tree and clears this flag.
         hasBeenSeen = false;
+        // Recycling cleared the health's listeners, so a pooled actor listens for its hits again
+        // (Start added OnHurt for its first life).
+        if (this.self != null && this.self.actorHealth != null) this.self.actorHealth.HurtAction.AddListener(OnHurt);
     }
 
     void Update()

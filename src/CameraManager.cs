@@ -20,6 +20,7 @@ public class CameraManager : MonoBehaviour
     public bool screenshakeenabled = true;
 
     float shakeAmount;
+    bool shaken;
     Vector3 shakeRestPosition;
 
     public static CameraManager instance
@@ -53,10 +54,18 @@ public class CameraManager : MonoBehaviour
             cameraManager.rotation = Quaternion.Slerp(cameraManager.rotation, look, Mathf.Clamp01(rotateSpeed * Time.deltaTime));
         }
 
+        // Each shake moves the camera by its amount before it decays, so even a short one is seen;
+        // the frame after the amount is spent puts the camera back at rest.
         if (shakeTransform != null && shakeAmount > 0)
         {
-            shakeAmount = Mathf.Max(0, shakeAmount - shakeDecay * Time.deltaTime);
             shakeTransform.localPosition = shakeRestPosition + Random.insideUnitSphere * shakeAmount;
+            shakeAmount = Mathf.Max(0, shakeAmount - shakeDecay * Time.deltaTime);
+            shaken = true;
+        }
+        else if (shaken)
+        {
+            shakeTransform.localPosition = shakeRestPosition;
+            shaken = false;
         }
     }
 

@@ -16,11 +16,12 @@ public class Commands
     readonly TextWriter output;
     readonly bool editor;
 
-    public Commands(TextWriter output, bool editor)
+    public Commands(TextWriter output, bool editor, int seed = 0)
     {
         this.output = output;
         this.editor = editor;
         EngineHost.Reset();
+        UnityEngine.Random.InitState(seed);
         Application.isEditor = editor;
         if (editor) Scene.BuildEditor();
         else Scene.BuildGame();
@@ -124,6 +125,12 @@ public class Commands
             field.onEndEdit.Invoke(text);
             return;
         }
+        UnityEngine.UI.Slider slider = target.GetComponent<UnityEngine.UI.Slider>();
+        if (slider != null)
+        {
+            slider.value = Number(text);
+            return;
+        }
         UnityEngine.UI.InputField uiField = target.GetComponent<UnityEngine.UI.InputField>();
         if (uiField == null) throw new ArgumentException(target.name + " takes no typing");
         uiField.text = text;
@@ -131,7 +138,8 @@ public class Commands
     }
 
     /// <summary>
-    /// The screen: each visible text, each active menu's selection, and one line of game state.
+    /// The screen: each visible text, each active menu's selection, one line of game state, and a
+    /// line for each active enemy, altar and goal door.
     /// </summary>
     public static string Screen()
     {
@@ -148,7 +156,25 @@ public class Commands
                 screen.WriteLine("menu " + menu.name + " > " + menu.currentSelected.name);
         }
         screen.WriteLine(StateLine());
+        GameManager game = UnityEngine.Object.FindObjectOfType<GameManager>();
+        foreach (ActorHealth enemy in game != null ? game.CurrentEnemies.Where(Active) : Enumerable.Empty<ActorHealth>())
+            screen.WriteLine("enemy " + Position(enemy) + " health " + enemy.CurrentHealth);
+        foreach (AltarController altar in AltarController.Altars.Where(Active))
+            screen.WriteLine("altar " + Position(altar) + " souls " + altar.currentSouls + "/" + altar.SoulsToComplete);
+        foreach (GoalDoor door in UnityEngine.Object.FindObjectsOfType<GoalDoor>())
+            screen.WriteLine("door " + Position(door));
         return screen.ToString();
+    }
+
+    static bool Active(Component component)
+    {
+        return component != null && component.gameObject.activeInHierarchy;
+    }
+
+    static string Position(Component component)
+    {
+        Vector3 p = component.transform.position;
+        return string.Format(CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0}, {2:0.0})", p.x, p.y, p.z);
     }
 
     static bool Visible(Transform transform)
@@ -168,12 +194,11 @@ public class Commands
         if (PlayerController.Players.Count > 0)
         {
             PlayerController player = PlayerController.Players[0];
-            Vector3 p = player.transform.position;
-            line += string.Format(CultureInfo.InvariantCulture, ", player ({0:0.0}, {1:0.0}, {2:0.0}) health {3}", p.x, p.y, p.z, player.actorHealth != null ? player.actorHealth.CurrentHealth : 0);
+            line += ", player " + Position(player) + " health " + (player.actorHealth != null ? player.actorHealth.CurrentHealth : 0);
         }
-        int enemies = game != null ? game.CurrentEnemies.Count(e => e != null && e.gameObject.activeInHierarchy) : 0;
-        int altars = AltarController.Altars.Count(a => a != null && a.gameObject.activeInHierarchy);
-        int done = AltarController.Altars.Count(a => a != null && a.gameObject.activeInHierarchy && a.IsCompleted);
+        int enemies = game != null ? game.CurrentEnemies.Count(Active) : 0;
+        int altars = AltarController.Altars.Count(Active);
+        int done = AltarController.Altars.Count(a => Active(a) && a.IsCompleted);
         return line + ", enemies " + enemies + ", altars " + done + "/" + altars + " complete";
     }
 

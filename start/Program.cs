@@ -15,7 +15,10 @@ public static class Program
         if (quality >= 0 && quality + 1 < args.Length)
             UnityEngine.QualitySettings.SetQualityLevel(int.Parse(args[quality + 1], CultureInfo.InvariantCulture));
 
-        Commands commands = new Commands(Console.Out, editor);
+        // Seeded from the clock, as Unity does at each launch, unless --seed N asks for a repeatable run.
+        int seed = Array.IndexOf(args, "--seed");
+        seed = seed >= 0 && seed + 1 < args.Length ? int.Parse(args[seed + 1], CultureInfo.InvariantCulture) : Environment.TickCount;
+        Commands commands = new Commands(Console.Out, editor, seed);
         string line;
         while (!UnityEngine.EngineHost.QuitRequested && (line = Console.In.ReadLine()) != null)
         {

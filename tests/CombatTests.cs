@@ -44,6 +44,38 @@ public class CombatTests
     }
 
     [Fact]
+    public void AnEnemySpawnedAgainTakesItsShooterAsItsFoe()
+    {
+        PlayTests.StartedGame(new StringWriter());
+        ActorHealth enemy = GameManager.instance.CurrentEnemies[0];
+        enemy.gameObject.Recycle();
+        Assert.Same(enemy.transform, GameManager.instance.SpawnEnemy(EnemyPrefab, enemy.transform.position));
+        ActorAIHelper ai = enemy.GetComponent<ActorAIHelper>();
+        ai.myEnemy = null;
+        enemy.TakeDamage(10, PlayerController.Players[0].transform);
+        Assert.Same(PlayerController.Players[0], ai.myEnemy);
+    }
+
+    [Fact]
+    public void AHitOnThePlayerShakesTheCameraForAFrameOnlyWithScreenShakeOn()
+    {
+        PlayTests.StartedGame(new StringWriter());
+        CameraManager.instance.screenshakeenabled = true;
+        Transform camera = CameraManager.instance.shakeTransform;
+        Transform enemy = GameManager.instance.CurrentEnemies[0].transform;
+        PlayerController.Players[0].actorHealth.TakeDamage(5, enemy);
+        EngineHost.Frame();
+        Assert.NotEqual(Vector3.zero, camera.localPosition);
+        EngineHost.Frame();
+        Assert.Equal(Vector3.zero, camera.localPosition);
+
+        CameraManager.instance.screenshakeenabled = false;
+        PlayerController.Players[0].actorHealth.TakeDamage(5, enemy);
+        EngineHost.Frame();
+        Assert.Equal(Vector3.zero, camera.localPosition);
+    }
+
+    [Fact]
     public void TeammatesTakeNoDamageAndDashesWaitForTheirCooldown()
     {
         PlayTests.StartedGame(new StringWriter());

@@ -1,4 +1,4 @@
-// Stand-in for FMOD Studio and its Unity integration (FMOD.Studio, FMODUnity): plain stand-in; events are recorded and logged as "[sound] <path>", nothing is heard.
+// Stand-in for FMOD Studio and its Unity integration (FMOD.Studio, FMODUnity): plain stand-in; events are recorded and logged as "[sound] <path>", bus volume changes as "[sound] <bus> volume <v>"; nothing is heard.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -35,12 +35,17 @@ namespace FMOD.Studio
         public void release() { if (state != null) state.Released = true; }
     }
 
-    /// <summary>A mixer bus; its volume is kept in RuntimeManager.BusVolumes.</summary>
+    /// <summary>A mixer bus; its volume (1 until set) is kept in RuntimeManager.BusVolumes, and a change is logged as "[sound] <path> volume <v>".</summary>
     public struct Bus
     {
         internal string path;
 
-        public void setVolume(float volume) { FMODUnity.RuntimeManager.BusVolumes[path] = volume; }
+        public void setVolume(float volume)
+        {
+            if (volume == (FMODUnity.RuntimeManager.BusVolumes.TryGetValue(path, out float old) ? old : 1f)) return;
+            FMODUnity.RuntimeManager.BusVolumes[path] = volume;
+            Console.Out.WriteLine("[sound] " + path + " volume " + volume.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
     }
 }
 

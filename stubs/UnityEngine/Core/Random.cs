@@ -7,7 +7,9 @@ namespace UnityEngine
     {
         static System.Random s_Rng = new System.Random(0);
 
-        internal static void Reset() => s_Rng = new System.Random(0);
+        internal static void Reset() => InitState(0);
+
+        public static void InitState(int seed) => s_Rng = new System.Random(seed);
 
         /// <summary>A float in [0, 1].</summary>
         public static float value => (float)s_Rng.NextDouble();

@@ -10,7 +10,8 @@ using UnityEngine.UI;
 /// The level editor's scene, as it ran in Unity's editor: the room's three tile systems and its
 /// style (for generated levels), the serializer with its brush database and generator, the editor
 /// with the floor under the grid that its mouse ray hits, and its canvas: a button per brush, the
-/// symmetry dropdown and the buttons for fill, fill sides, undo, the rotations and the camera mode. Levels are saved in the project's Resources/Levels.
+/// symmetry dropdown and the buttons for fill, fill sides, undo, the rotations and the camera mode.
+/// Levels are saved in the project's Resources/Levels.
 /// </summary>
 public static partial class Scene
 {
@@ -49,12 +50,12 @@ public static partial class Scene
         editor.VisualPreviewRotate = new Mesh { name = "VisualPreviewRotate" };
         editor.editorFloorLayer = 1 << EditorFloorLayer;
         LayerMask.SetLayerName(EditorFloorLayer, "EditorFloor");
-        // The floor the mouse ray hits, its top level with the grid's cells, one cell wider on each side.
+        // The floor the mouse ray hits: under the grid's 2 by 2 cells, its top level with them.
         GameObject editorFloor = Root("EditorFloor");
         editorFloor.layer = EditorFloorLayer;
         BoxCollider floorBox = editorFloor.AddComponent<BoxCollider>();
         floorBox.center = new Vector3(EditorColumns - 1, -0.5f, 1 - EditorRows);
-        floorBox.size = new Vector3(EditorColumns * 2 + 2, 1, EditorRows * 2 + 2);
+        floorBox.size = new Vector3(EditorColumns * 2, 1, EditorRows * 2);
 
         GameObject canvas = Root("EditorCanvas");
         var kinds = new[]

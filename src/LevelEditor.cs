@@ -369,32 +369,30 @@ public class LevelEditor : MonoBehaviour
         if (Get.IntervalElapsedSince(lastTimeIndexed, 0.3f))
             return;
 
-        int rotation = usingOrientedBrush ? currentRotation : 0;
-        bool[] shown = { true, symX, symY, symReverse };
-        int[] rotations = new int[positionShower.Length];
-        for (int i = 0; i < positionShower.Length; i++)
-        {
-            // X mirrors keep even rotations, Y mirrors keep odd ones, reversing turns by two.
-            rotations[i] = i == 0 ? rotation : getSymNumber(rotation, i == 3 ? 2 : 3, i != 1, isDiagonal(_brush));
-            positionShower[i].gameObject.SetActive(shown[i]);
-            positionShower[i].position = _currentSystem.WorldPositionFromTileIndex(Mirror(index, i));
-            positionShower[i].rotation = GetRotationFromNumber(rotations[i]);
-            positionShower[i].GetComponent<MeshFilter>().mesh = usingOrientedBrush ? VisualPreviewRotate : VisualPreview;
-        }
-
         if (marqueeMode && Input.GetMouseButtonDown(0))
         {
             originalMarqueePosition = index;
             doingMarquee = true;
         }
 
+        int rotation = usingOrientedBrush ? currentRotation : 0;
+        bool[] shown = { true, symX, symY, symReverse };
+        int[] rotations = new int[positionShower.Length];
         bool held = doingMarquee && Input.GetMouseButton(0);
         for (int i = 0; i < positionShower.Length; i++)
         {
             TileIndex a = Mirror(originalMarqueePosition, i), b = Mirror(index, i);
+            // X mirrors keep even rotations, Y mirrors keep odd ones, reversing turns by two.
+            rotations[i] = i == 0 ? rotation : getSymNumber(rotation, i == 3 ? 2 : 3, i != 1, isDiagonal(_brush));
+            positionShower[i].gameObject.SetActive(shown[i]);
+            positionShower[i].position = _currentSystem.WorldPositionFromTileIndex(b);
+            positionShower[i].rotation = GetRotationFromNumber(rotations[i]);
+            positionShower[i].GetComponent<MeshFilter>().mesh = usingOrientedBrush ? VisualPreviewRotate : VisualPreview;
+
             LineRenderer line = i == 0 ? lR : positionShowerLineRenderers[i];
             line.positionCount = held && shown[i] ? 5 : 0;
-            line.SetPositions(new[] { a, new TileIndex(a.row, b.column), b, new TileIndex(b.row, a.column), a }.Select(_currentSystem.WorldPositionFromTileIndex).ToArray());
+            if (line.positionCount > 0)
+                line.SetPositions(new[] { a, new TileIndex(a.row, b.column), b, new TileIndex(b.row, a.column), a }.Select(_currentSystem.WorldPositionFromTileIndex).ToArray());
         }
 
         if (!doingMarquee || !Input.GetMouseButtonUp(0))

@@ -106,7 +106,12 @@ public class ActorGun : ActorAttack {
 			actorController.animatorHelper.StartAttack();
 		}
 		if (useChargeTime)
-			Invoke("ReleaseAttack", chargeTime);
+			Invoke("ReleaseChargedAttack", chargeTime);
+	}
+
+	// Invoke calls only methods without parameters: the charged shot goes where the gun faces.
+	void ReleaseChargedAttack() {
+		ReleaseAttack(transform.forward);
 	}
 
 	public override void FixedUpdate() {
@@ -137,6 +142,7 @@ public class ActorGun : ActorAttack {
         if (actorController != null && actorController.animatorHelper != null)
         {
             actorController.animatorHelper.ReleaseAttack();
+        }
 
             // For Projectiles AND Pointers
             if (actorController)
@@ -156,10 +162,6 @@ public class ActorGun : ActorAttack {
 			// lastAttack is set again once the release ends, so cooldown runs from the release.
 			lastAttack = Time.time;
 
-		}		
-		
-        // Without an animator helper, nothing is spawned, but the event still fires and the flags
-        // reset.
         ReleaseAttackEvent.Invoke();
 		_attacking = false;		
 		_attackingReleased = false;

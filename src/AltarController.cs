@@ -22,6 +22,7 @@ public sealed class AltarController : MonoBehaviour {
 	public static List<AltarController> Altars = new List<AltarController>();
 
 	EnemySpawner spawner;
+	TransformEvent enemyDiedEvent;
 	float lastTimeSpawnedEnemies;
 
 	void Start(){
@@ -56,6 +57,12 @@ public sealed class AltarController : MonoBehaviour {
 		if(Altars.Contains(this)){
 			Altars.Remove(this);
 		}
+
+		// A disabled altar counts no kills; the next enable initializes it again, listener included.
+		if (enemyDiedEvent != null) {
+			enemyDiedEvent.RemoveListener(EnemyDied);
+		}
+		init = false;
 	}
 
 	void Initialize() {
@@ -70,23 +77,24 @@ public sealed class AltarController : MonoBehaviour {
 		spotlight = GetComponentInChildren<Light>();
 		particles = GetComponentsInChildren<ParticleSystem>();
 		updateText = GetComponentInChildren<LocalizationUpdateText>();
-		GameManager.instance.EnemyDiedEvent.AddListener(EnemyDied);
+		enemyDiedEvent = GameManager.instance.EnemyDiedEvent;
+		enemyDiedEvent.AddListener(EnemyDied);
 	}
 
 	public void EnemyDied(Transform enemy){
-		if(Get.DistanceTo(enemy,transform)<RangeToCount){
+		// A completed altar takes no more souls.
+		if(!IsCompleted && Get.DistanceTo(enemy,transform)<RangeToCount){
 			SuckSoul(enemy.position);
 		}
 	}
 
 	public void SuckSoul(Vector3 pos){
 		currentSouls++;
-		// The returned transform is not used; the visual is spawned just below the altar rather
-		// than at the death position.
+		// The visual is spawned just below the altar rather than at the death position, and rises
+		// into the altar.
 		Transform _trans = spawnVisualSoulPrefab.Spawn (Get.Above (transform, -0.2f));
+		_trans.GetComponent<VisualAbsorbParticle>().followTransform = transform;
 
-		// Counting carries on past completion, so Completed runs again and the remaining count
-		// goes negative.
 		if(currentSouls>=SoulsToComplete){
 			Completed();
 		}

@@ -238,27 +238,34 @@ public class DialogManager : MonoBehaviour
     /// </summary>
     static void Resolve()
     {
-        // Each callback is cleared after it runs, so a repeated click does not call it twice.
+        inDialog = false;
+        // Each callback is cleared before it runs, so a repeated click does not call it twice and a
+        // dialog that the callback shows keeps its own callbacks.
         if (instance.response)
         {
             if (_YesCallback != null)
             {
-                _YesCallback();
+                resultDelegate callback = _YesCallback;
                 _YesCallback = null;
+                callback();
             }
         }
         else
         {
             if (_NoCallback != null)
             {
-                _NoCallback();
+                resultDelegate callback = _NoCallback;
                 _NoCallback = null;
+                callback();
             }
         }
 
-        // Only the shared group is faded out here. The panels stay until the next show hides them.
-        Get.FadeCanvasGroup(_canvasGroup, 0, true);
+        // Only the shared group is faded out here, unless a callback showed another dialog. The
+        // panels stay until the next show hides them.
+        if (!inDialog)
+        {
+            Get.FadeCanvasGroup(_canvasGroup, 0, true);
+        }
         lastDialogTime = Time.time;
-        inDialog = false;
     }
 }

@@ -62,15 +62,16 @@ public class FaderManager : MonoBehaviour {
         loadingCG.alpha = 0;
         if (status) {
             LoadingBar.fillAmount = 0;
-            ShowLoading();
+            ShowLoading(loadingDelay);
         }
     }
 
     void ShowLoading(float loadingDelay = 0.5f) {
         loadingCG.DOFade(1, 0.2f).SetDelay(loadingDelay);
         // Killing the old tweens first keeps repeated calls from stacking endless yoyo loops on
-        // the text.
+        // the text and its scale.
         LoadingText.DOKill();
+        LoadingText.rectTransform.DOKill();
         LoadingText.color = Color.grey.ColorTo(Color.white, 0.5f);
         LoadingText.transform.localScale = Vector3.one;
         LoadingText.rectTransform.DOScale(Vector3.one * 1.05f, 0.5f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutQuad);

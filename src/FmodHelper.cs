@@ -37,6 +37,10 @@ public class FmodHelper : MonoBehaviour
     public virtual void OnDisable()
     {
         StopAllActorEvents();
+    }
+
+    void OnDestroy()
+    {
         ChargingState.release();
     }
 
@@ -44,8 +48,8 @@ public class FmodHelper : MonoBehaviour
     {
         actorController = GetComponent<ActorController>();
 
-        // Created once per component and reused by every charge; OnDisable releases it, so a
-        // component enabled again after that keeps the released handle.
+        // Created once per component and reused by every charge, through every enable; OnDestroy
+        // releases it.
         ChargingState = FMODUnity.RuntimeManager.CreateInstance(Charging);
         FMODUnity.RuntimeManager.AttachInstanceToGameObject(ChargingState, GetComponent<UnityEngine.Transform>(), GetComponent<Rigidbody>());
     }
@@ -54,8 +58,8 @@ public class FmodHelper : MonoBehaviour
     {
         RuntimeManager.PlayOneShot(SpawnEvent, transform.position);
         
-        // Listeners are added on every enable and never removed here, so an actor that is enabled
-        // again plays each sound once more per enable.
+        // Listeners are added on every enable and never removed here: the events' owners clear
+        // them when the actor is disabled, so an actor that is enabled again plays each sound once.
         if (actorController != null && actorController.actorHealth != null)
         {
             actorController.actorHealth.HurtAction.AddListener(Hurt);
@@ -136,8 +140,8 @@ public class FmodHelper : MonoBehaviour
     public void RemoveProjectileFromProjectileStates(int index)
     {
         var e = ProjectileStates[index];
-        // The instance is released but not stopped, so its looping sound goes on until the event
-        // ends by itself in FMOD.
+        // The looping sound is stopped before its instance is released.
+        e.myEventInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
         e.myEventInstance.release();
         ProjectileStates.RemoveAt(index);
     }

@@ -433,7 +433,7 @@ public class LevelEditor : MonoBehaviour
             float safeMouseY2 = Screen.height - (Screen.height * 0.05f);
 
             // Any frame this holds sets panning on, and nothing shown turns it off again.
-            if (mousePosition.x < safeMouseX || mousePosition.x > safeMouseX2 || mousePosition.y > safeMouseY || mousePosition.y < safeMouseY2)
+            if (mousePosition.x < safeMouseX || mousePosition.x > safeMouseX2 || mousePosition.y < safeMouseY || mousePosition.y > safeMouseY2)
             {
                 isPanning = true;
             }

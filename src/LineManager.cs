@@ -245,16 +245,20 @@ public class LineManager : MonoBehaviour
                 // whose objects were removed.
                 if (transformLines[i] == null || transformLines[i].lineFrom == null || transformLines[i].lineTo == null)
                 {
+                    // The dead line leaves the surviving transform's index, and the destroyed
+                    // transform's key goes; its other lines are all dead and go in this loop too.
                     if (transformLines[i] != null && transformLines[i].lineFrom != null && transformLinesDictionary.ContainsKey(transformLines[i].lineFrom))
                     {
-                        transformLinesDictionary[transformLines[i].lineFrom].RemoveNullEntries();
+                        transformLinesDictionary[transformLines[i].lineFrom].Remove(transformLines[i]);
                     }
                     if (transformLines[i] != null && transformLines[i].lineTo != null && transformLinesDictionary.ContainsKey(transformLines[i].lineTo))
                     {
-                        transformLinesDictionary[transformLines[i].lineTo].RemoveNullEntries();
+                        transformLinesDictionary[transformLines[i].lineTo].Remove(transformLines[i]);
                     }
-                    // Only the list entry is dropped here; the dictionary key of the destroyed
-                    // transform itself stays.
+                    if (transformLines[i] != null)
+                    {
+                        transformLinesDictionary.Remove(transformLines[i].lineFrom == null ? transformLines[i].lineFrom : transformLines[i].lineTo);
+                    }
                     transformLines.RemoveAt(i);
                 }
                 else
@@ -304,11 +308,10 @@ public class LineManager : MonoBehaviour
                 GL.Vertex3(second.z, temporaryLines[i].lineTo.y, second.w);
             }
             GL.End();
-
-            // Cleared only inside this branch, so while showLines is false temporary lines keep
-            // piling up until lines are shown again.
-            temporaryLines.Clear();
         }
+
+        // Cleared each frame, drawn or not, so lines added while showLines is false do not pile up.
+        temporaryLines.Clear();
 
         // Quads are drawn even when showLines is false, and are cleared each frame.
         if (temporaryQuads.Count > 0)

@@ -50,7 +50,9 @@ public class LocalizationManager : MonoBehaviour
 		}
 		else if (this != _instance)
 		{
+			// A duplicate leaves the loaded language as it is.
 			Destroy(gameObject);
+			return;
 		}
 
 		// The last-read index is reset first so language 0 is always reloaded on Awake.

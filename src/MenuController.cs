@@ -304,23 +304,22 @@ public partial class MenuController : MonoBehaviour
             if (axis > 0.85f || GetButtonDownAllPlayers("UpButton"))
             {
                 bool newButtonFound = false;
-                // Skips inactive or unusable buttons with wraparound. This loops forever if no
-                // button is both active and usable, and it indexes buttons[-1] when the list is
-                // empty.
-                while (!newButtonFound)
+                // Skips missing, inactive or unusable buttons with wraparound, trying each button
+                // once; with none usable the selection stays.
+                for (int tries = 0; !newButtonFound && tries < buttons.Count; tries++)
                 {
                     currentMenuIndex--;
                     if(currentMenuIndex < 0)
                     {
                         currentMenuIndex = buttons.Count - 1;
                     }
-                    if(buttons[currentMenuIndex].gameObject.activeInHierarchy && buttons[currentMenuIndex].canBeUsed)
+                    if(buttons[currentMenuIndex] != null && buttons[currentMenuIndex].gameObject.activeInHierarchy && buttons[currentMenuIndex].canBeUsed)
                     {
                         newButtonFound = true;
                     }
                 }
                 
-                if (buttons.Count > 0)
+                if (newButtonFound)
                 {
                     buttons[currentMenuIndex].buttonSelected();
                 }
@@ -330,19 +329,19 @@ public partial class MenuController : MonoBehaviour
             if (axis < -0.85f || GetButtonDownAllPlayers("DownButton"))
             {
                 bool newButtonFound = false;
-                while(!newButtonFound)
+                for (int tries = 0; !newButtonFound && tries < buttons.Count; tries++)
                 {
                     currentMenuIndex++;
                     if (currentMenuIndex >= buttons.Count)
                     {
                         currentMenuIndex = 0;
                     }
-                    if(buttons[currentMenuIndex].gameObject.activeInHierarchy && buttons[currentMenuIndex].canBeUsed)
+                    if(buttons[currentMenuIndex] != null && buttons[currentMenuIndex].gameObject.activeInHierarchy && buttons[currentMenuIndex].canBeUsed)
                     {
                         newButtonFound = true;
                     }
                 }
-                if (buttons.Count > 0)
+                if (newButtonFound)
                 {
                     buttons[currentMenuIndex].buttonSelected();
                 }
@@ -457,8 +456,9 @@ public partial class MenuController : MonoBehaviour
         for(int i = 0; i < buttons.Count; i++)
         {
             // Resets every entry to the unselected colour. The selected button is expected to set
-            // its own colour after this. An entry left null in buttons would throw here.
-            buttons[i].goUnselectedColor();
+            // its own colour after this. An entry left null in buttons is skipped, as in Awake.
+            if (buttons[i] != null)
+                buttons[i].goUnselectedColor();
         }
 
 

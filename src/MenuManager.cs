@@ -129,7 +129,7 @@ public sealed class MenuManager : MonoBehaviour {
     GameJolt.UI.Manager.Instance.ShowSignIn(signInSuccess => {
         Debug.Log($"Sign-in {(signInSuccess ? "successful" : "failed or user's dismissed the window")}");
         mainMenuController.active = true;
-        GameJoltButton.gameObject.SetActive(false);
+        GameJoltButton.gameObject.SetActive(!signInSuccess);
         mainMenuController.gameObject.SetActive(true);
     }, 
     userFetchedSuccess => {

@@ -131,9 +131,8 @@ public class PlayerInput : ActorInput
             {
                     pController.actorAttack.Attack(Get.DirectionTo(transform, lookAtPosition(l)), 0);
             }
-            // Assumes actorMovement exists even though the condition above allows it to be
-            // missing.
-            pController.actorMovement.RotateTo(Get.DirectionTo(transform, lookAtPosition(l)), true);
+            if (pController.actorMovement)
+                pController.actorMovement.RotateTo(Get.DirectionTo(transform, lookAtPosition(l)), true);
 		}
 	}
 
@@ -225,10 +224,10 @@ public class PlayerInput : ActorInput
         base.OnDisable();
         if (useReticle) {
 			useReticle = false;
-			if (reticle != null && reticle.transform.parent != null) {
-				// Destroys the reticle's parent, which SpawnReticle never sets, so a reticle
-				// without a parent stays in the scene.
-				Destroy(reticle.transform.parent.gameObject);
+			if (reticle != null) {
+				// Destroys the reticle's parent, or the reticle itself when it has none, as
+				// SpawnReticle makes it.
+				Destroy(reticle.transform.parent != null ? reticle.transform.parent.gameObject : reticle.gameObject);
 				reticle = null;
 			}
         }
@@ -238,10 +237,10 @@ public class PlayerInput : ActorInput
     {
         if (reticleActive)
         {
-            // Every 10 seconds the reticle fades out if the mouse moved more than 0.04 since the
-            // last check.
+            // Every 10 seconds the reticle fades out if the mouse moved no more than 0.04 since
+            // the last check.
             if (Get.IntervalElapsedSince(lastMouseCheck, 10)) {
-                if (!Get.IsInRange(Input.mousePosition, lastMousePos, 0.04f))
+                if (Get.IsInRange(Input.mousePosition, lastMousePos, 0.04f))
                 {
                     fadeOutReticle();
                 }
@@ -249,7 +248,7 @@ public class PlayerInput : ActorInput
                 lastMouseCheck = Time.time;
             }
             if (Get.IntervalElapsedSince(lastActiveMouseCheck, 0.5f)) {
-                if (!Get.IsInRange(Input.mousePosition, lastMousePos, 1)) {
+                if (!Get.IsInRange(Input.mousePosition, lastActiveMousePos, 1)) {
                     lastTimeMovedMouse = Time.time;
                 }
                 lastActiveMousePos = Input.mousePosition;

@@ -305,9 +305,8 @@ public class RertNavigation : MonoBehaviour
                 desiredVertex.RemoveAt(desiredVertex.Count - 1);
 
                 // Shortcut: with more than 4 waypoints left, at most every 0.4 s, the loop finds
-                // the lowest index from 1 up to Count-2 that is in clear view. Every waypoint from
-                // there to the end is then dropped, so that visible waypoint is dropped too and
-                // the one below it becomes the next target.
+                // the lowest index from 1 up to Count-2 that is in clear view. Every waypoint after
+                // it to the end is then dropped, so that visible waypoint becomes the next target.
                 if (desiredVertex.Count > 4 && Get.IntervalElapsedSince(lastTimeReprioritizedVertexes, 0.4f))
                 {
                     lastTimeReprioritizedVertexes = Time.time;
@@ -323,7 +322,7 @@ public class RertNavigation : MonoBehaviour
 
                     if (minClearest != -1)
                     {
-                        for (int i = desiredVertex.Count - 1; i >= minClearest; --i)
+                        for (int i = desiredVertex.Count - 1; i > minClearest; --i)
                         {
                             desiredVertex.RemoveAt(i);
                         }
@@ -477,10 +476,9 @@ public class RertNavigation : MonoBehaviour
             desiredVertex.Add(vertex[vertex.Count - 1]);
         }
         
-        // The walk starts from the last added vertex even on give-up, where that vertex may differ
-        // from the one chosen above. findEdgeOwnerId returns 0 for a missing key, so the walk
-        // always ends at the root.
-        int edgeId = vertex.Count - 1;
+        // The walk starts from the vertex chosen above. findEdgeOwnerId returns 0 for a missing
+        // key, so the walk always ends at the root.
+        int edgeId = hitMaxLimit ? closestVertexPosition(destination) : vertex.Count - 1;
 
         bool doneEdge = false;
 

@@ -173,9 +173,9 @@ public class RoomTileSystems : MonoBehaviour
 		ResourcesManager.@get.maxStepsCelularAutomata = amountToSpawnDivided;
 		int StepFrameIn = MaxSpawnsPerFrame;
 
-		for (int x = 0; x < celularAutomata.MapWidth - 1; ++x)
+		for (int x = 0; x < celularAutomata.MapWidth; ++x)
 		{
-			for (int y = 0; y < celularAutomata.MapHeight - 1; y++)
+			for (int y = 0; y < celularAutomata.MapHeight; y++)
 			{
 				TileTypes tileType = celularAutomata.GetTypeOfTile(x, y);
 				

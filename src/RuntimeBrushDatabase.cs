@@ -118,7 +118,8 @@ public class RuntimeBrushDatabase : MonoBehaviour
 
                     foreach (RuntimeBrushRecord item in _brushRecords)
                     {
-                        if (item.Tileset == tileset) brushes.Add(item.Brush);
+                        // Ignore brushes that have been destroyed.
+                        if (item.Tileset == tileset && item.Brush != null) brushes.Add(item.Brush);
                     }
 
                     _brushTilesetMap[tileset] = brushes.ToArray();
@@ -234,7 +235,8 @@ public class RuntimeBrushDatabase : MonoBehaviour
         {
             foreach (RuntimeBrushRecord item in _brushRecords)
             {
-                if (item.Brush == brush) return item.Guid;
+                // A destroyed brush matches nothing, not even a null brush.
+                if (item.Brush != null && item.Brush == brush) return item.Guid;
             }
         }
 

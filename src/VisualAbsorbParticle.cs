@@ -2,7 +2,7 @@ using UnityEngine;
 
 public sealed class VisualAbsorbParticle : MonoBehaviour {
 
-    Transform followTransform;
+    [HideInInspector] public Transform followTransform;
 
 
     public float lerpTime = 1f;
@@ -57,8 +57,7 @@ public sealed class VisualAbsorbParticle : MonoBehaviour {
         if (followTransform != null)
         {
             // The end point is 0.5 above the target and is read every frame, so a moving target is
-            // still reached. followTransform is never assigned here, so movement happens only if
-            // it is set some other way.
+            // still reached. The spawner sets followTransform.
             transform.position = Vector3.Lerp(startPos, Get.Above(followTransform.position, 0.5f), perc);
         }
     }

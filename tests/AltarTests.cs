@@ -43,6 +43,21 @@ public class AltarTests
     }
 
     [Fact]
+    public void SoulsRiseIntoTheAltarAndADisabledAltarTakesNone()
+    {
+        Commands game = PlayTests.StartedGame(output);
+        AltarController altar = AltarController.Altars.Single();
+        KillEnemyAt(altar.transform.position + Vector3.right);
+        game.Execute("wait 1.2");
+        Transform soul = Object.FindObjectOfType<VisualAbsorbParticle>().transform;
+        Assert.InRange(Vector3.Distance(soul.position, altar.transform.position.Above(0.5f)), 0f, 0.01f);
+
+        altar.gameObject.SetActive(false);
+        KillEnemyAt(altar.transform.position + Vector3.right);
+        Assert.Equal(1, altar.currentSouls);
+    }
+
+    [Fact]
     public void TheGoalDoorWaitsForTheAltarsThenBuildsTheNextLevel()
     {
         Commands game = PlayTests.StartedGame(output);

@@ -36,7 +36,7 @@ public class DialogTests
     }
 
     [Fact]
-    public void EachDialogCallbackRunsOnce()
+    public void EachDialogCallbackRunsOnceAndMayShowTheNextDialog()
     {
         new Commands(output, false);
         int yes = 0;
@@ -44,6 +44,12 @@ public class DialogTests
         DialogManager.instance.YesChosen();
         DialogManager.instance.YesChosen();
         Assert.Equal(1, yes);
+
+        DialogManager.ShowConfirmationDialog("Sure?", () => DialogManager.ShowErrorDialog("Then", () => yes++));
+        DialogManager.instance.YesChosen();
+        Assert.True(DialogManager.inDialog);
+        DialogManager.instance.YesChosen();
+        Assert.Equal(2, yes);
     }
 
     [Fact]

@@ -140,6 +140,20 @@ public class EnemyTests
         Assert.InRange(Vector3.Distance(actor.transform.position, navigation.destination), 0f, 1f);
     }
 
+    [Fact]
+    public void NavigationThatGivesUpWalksBackFromTheVertexNearestItsDestination()
+    {
+        BareScene();
+        foreach (Vector3 side in new[] { Vector3.forward, Vector3.back, Vector3.left, Vector3.right })
+            Box(Scene.WallLayer, new Vector3(10, 1.5f, 10) + side * 1.5f, new Vector3(side.x == 0 ? 4 : 0.5f, 3, side.z == 0 ? 4 : 0.5f));
+        RertNavigation navigation = Actor(1, new Vector3(-10, 0, -10)).AddComponent<RertNavigation>();
+        navigation.floorLayer = 1 << Scene.FloorLayer;
+        navigation.wallsLayer = 1 << Scene.WallLayer;
+        navigation.destination = new Vector3(10, 0, 10);
+        navigation.callNewTree();
+        Assert.Equal(navigation.closestVertexPosition(navigation.destination), (int)navigation.desiredEdges[0].x);
+    }
+
     public class Script : MonoBehaviour
     {
         public List<int> marks = new List<int>();

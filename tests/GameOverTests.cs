@@ -69,6 +69,7 @@ public class GameOverTests
         string screen = Typed.Run(game, output, "wait 4", "click GameJoltButton", "wait 0.5", "show");
         Assert.Contains("Sign-in failed", screen);
         Assert.Contains("menu MainMenu >", screen);
+        Assert.Contains("GameJoltButton: GameJolt", screen);
         Assert.Null(GameJolt.API.Manager.Instance.CurrentUser);
         Assert.Contains("Bo - 7", Typed.Run(game, output, "click SignOutButton", "wait 0.3", "click LeaderboardsButton"));
     }

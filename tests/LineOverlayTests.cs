@@ -32,6 +32,12 @@ public class LineOverlayTests
         before = GL.VertexCount;
         EngineHost.Frame();
         Assert.Equal(4, GL.VertexCount - before);
+
+        LineManager.showLines = false;
+        LineManager.AddTemporaryLine(Vector3.zero, Vector3.one, Color.blue);
+        EngineHost.Frame();
+        LineManager.showLines = true;
+        Assert.Empty(LineManager.temporaryLines);
     }
 
     [Fact]

@@ -26,6 +26,10 @@ public class MainMenuTests
         Assert.Contains("menu MainMenu > OptionsButton", Typed.Run(game, output, "press DownButton", "show"));
         Assert.Contains("menu MainMenu > CreditsButton", Typed.Run(game, output, "hover CreditsButton", "show"));
         Assert.Contains("CreditsText: Made with", Typed.Run(game, output, "wait 0.3", "press Attack", "wait 0.5", "show"));
+
+        // A menu with no button to move to stays where it is.
+        new UnityEngine.GameObject("EmptyMenu").AddComponent<MenuController>().active = true;
+        Assert.DoesNotContain("Exception", Typed.Run(game, output, "wait 0.3", "press UpButton", "wait 0.3", "press DownButton"));
     }
 
     [Fact]

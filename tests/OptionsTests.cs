@@ -59,6 +59,10 @@ public class OptionsTests : IDisposable
         Assert.Contains("ScreenShakeButton: Temblor de pantalla: No", restarted);
         Assert.Equal(0.9f, Bus("Music"));
         Assert.False(CameraManager.instance.screenshakeenabled);
+        // A second manager, as another scene would bring, leaves the chosen language loaded.
+        int language = LocalizationManager.lastReadLanguage;
+        new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
+        Assert.Equal(language, LocalizationManager.lastReadLanguage);
 
         Typed.Run(game, output, Next(-1));
         Assert.Equal(0.9f, Bus("SFX"));

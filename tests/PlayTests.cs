@@ -23,6 +23,12 @@ public class PlayTests
         Assert.True(MenuManager.get.GameplayScene.activeSelf);
         Assert.False(MenuManager.get.MenuScene.activeSelf);
         Assert.Equal(1f, MainCanvas.instance.gameplayCanvas.alpha);
+        Assert.Equal(0f, FaderManager.get.loadingCG.alpha);
+
+        // The room's outer ring of walls stands on its last column and row too.
+        CelularAutomata map = GameManager.instance.celularAutomata;
+        Vector3 corner = new Vector3(map.MapWidth - 1, 0, map.MapHeight - 1) * map.tileSize;
+        Assert.True(Physics.Raycast(corner + Vector3.up * 20, Vector3.down, 30f, 1 << Scene.WallLayer));
 
         Transform player = PlayerController.Players[0].transform;
         Assert.Contains(SpawnPoint.get, point => Vector3.Distance(point.transform.position, player.position) < 0.01f);

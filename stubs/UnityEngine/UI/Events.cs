@@ -18,6 +18,8 @@ namespace UnityEngine.Events
 
         public void AddListener(TAction call) { (listeners ??= new List<TAction>()).Add(call); }
 
+        public void RemoveListener(TAction call) { listeners?.Remove(call); }
+
         public void RemoveAllListeners() { listeners?.Clear(); }
 
         protected TAction[] Calls { get { return listeners == null ? new TAction[0] : listeners.ToArray(); } }

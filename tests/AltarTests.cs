@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 6 and 7: altars take the souls of enemies killed near them; once all are complete, the goal
+// Altars take the souls of enemies killed near them; once all are complete, the goal
 // door takes the player to a harder, new level.
 public class AltarTests
 {

@@ -2,7 +2,7 @@ using Rotorz.Tile;
 using UnityEngine;
 using Xunit;
 
-// Job 19: the runtime brush database finds brushes by guid, by trimmed name and by tileset.
+// The runtime brush database finds brushes by guid, by trimmed name and by tileset.
 public class BrushDatabaseTests
 {
     [Fact]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 5: hits, deaths, kills, misses, damage taken and distance are counted for the player's stats.
+// Hits, deaths, kills, misses, damage taken and distance are counted for the player's stats.
 public class CombatTests
 {
     static Transform EnemyPrefab

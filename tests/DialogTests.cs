@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Jobs 16 and 18: dialogs with their callbacks, and the environment's material swap.
+// Dialogs with their callbacks, and the environment's material swap.
 public class DialogTests
 {
     readonly StringWriter output = new StringWriter();

@@ -3,7 +3,7 @@ using Rotorz.Tile;
 using UnityEngine;
 using Xunit;
 
-// Job 15 (with job 19's database in use): the level editor's scene, then the rules it rests on.
+// The level editor's scene with its runtime brush database, then the rules it rests on.
 public class EditorTests
 {
     static int Painted(TileSystem system, int rotation = -1)

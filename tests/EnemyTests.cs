@@ -5,7 +5,7 @@ using Panda;
 using UnityEngine;
 using Xunit;
 
-// Job 4: spawners spawn enemies whose behaviour tree wakes when seen, then acquires, chases and
+// Spawners spawn enemies whose behaviour tree wakes when seen, then acquires, chases and
 // shoots the player; then the rules it rests on: vision, acquisition, navigation, the tree runner.
 public class EnemyTests
 {

@@ -5,7 +5,7 @@ using GameJolt.API.Objects;
 using UnityEngine;
 using Xunit;
 
-// Jobs 8, 9 and 13: game over with the score and the guest leaderboard, the pause, and GameJolt.
+// Game over with the score and the guest leaderboard, the pause, and GameJolt.
 public class GameOverTests
 {
     readonly StringWriter output = new StringWriter();

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 17: lines between transforms, temporary lines and removal, drawn by the camera's LineManager.
+// Lines between transforms, temporary lines and removal, drawn by the camera's LineManager.
 public class LineOverlayTests
 {
     static Transform[] NewScene()

@@ -4,7 +4,7 @@ using FMODUnity;
 using GameJolt.API;
 using Xunit;
 
-// Jobs 1, 12 and 14: the main menu, its panels and the way out, through the scene the start builds.
+// The main menu, its panels and the way out, through the scene the start builds.
 public class MainMenuTests
 {
     readonly StringWriter output = new StringWriter();

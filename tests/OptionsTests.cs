@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 10, 11 and 18 (low end): the options, the customize panel and the low-end path, then the
+// The options, the customize panel and the low-end path, then the
 // rules they rest on. Each test keeps its saved settings in a file of its own.
 public class OptionsTests : IDisposable
 {

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 2: Play builds a generated level and starts the game with the player at a spawn point.
+// Play builds a generated level and starts the game with the player at a spawn point.
 public class PlayTests
 {
     public static Commands StartedGame(StringWriter output)

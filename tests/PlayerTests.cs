@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 3: the player moves past the stick's dead zone until a wall stops it, shoots and dashes.
+// The player moves past the stick's dead zone until a wall stops it, shoots and dashes.
 public class PlayerTests
 {
     [Fact]

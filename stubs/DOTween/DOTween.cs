@@ -120,7 +120,7 @@ namespace DG.Tweening
                 onComplete?.Invoke();
             }
             else if (duration <= 0f) ApplyAt(0, 1f);
-            else ApplyAt((int)cycles, (float)(((double)elapsed - cycles * duration) / duration));
+            else ApplyAt((int)cycles, (float)((elapsed - cycles * duration) / duration));
         }
 
         void ApplyAt(int cycle, float t)

@@ -13,7 +13,7 @@ public class ColorPicker : MonoBehaviour
     public ColorChangedEvent onValueChanged = new ColorChangedEvent();
 
     [SerializeField]
-    Color currentColor = new Color(1f, 1f, 1f, 1f);
+    Color currentColor = Color.white;
 
     /// <summary>Setting a different colour (the host does, for a user picking one) fires onValueChanged.</summary>
     public Color CurrentColor

@@ -48,7 +48,7 @@ namespace UnityEngine
             Quaternion rotation = transform.rotation;
             if (orthographic)
             {
-                return new Ray(transform.position + rotation * new Vector3(sx * 5f * aspect, sy * 5f, 0.3f), rotation * new Vector3(0f, 0f, 1f));
+                return new Ray(transform.position + rotation * new Vector3(sx * 5f * aspect, sy * 5f, 0.3f), rotation * Vector3.forward);
             }
             Vector3 local = new Vector3(sx * tan * aspect, sy * tan, 1f);
             return new Ray(transform.position + rotation * (local * 0.3f), rotation * local.normalized);

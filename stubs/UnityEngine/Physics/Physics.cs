@@ -95,8 +95,8 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center = new Vector3(0f, 0f, 0f);
-        public Vector3 size = new Vector3(1f, 1f, 1f);
+        public Vector3 center = Vector3.zero;
+        public Vector3 size = Vector3.one;
 
         internal override bool CastRay(Vector3 origin, Vector3 direction, float maxDistance, out float distance)
         {
@@ -127,7 +127,7 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center = new Vector3(0f, 0f, 0f);
+        public Vector3 center = Vector3.zero;
         public float radius = 0.5f;
 
         internal override bool CastRay(Vector3 origin, Vector3 direction, float maxDistance, out float distance)

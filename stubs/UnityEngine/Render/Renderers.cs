@@ -68,7 +68,7 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = new Color(1f, 1f, 1f, 1f);
+        public Color color = Color.white;
     }
 
     public class MeshFilter : Component
@@ -103,6 +103,6 @@ namespace UnityEngine
 
     public class TextMesh : Component
     {
-        public Color color = new Color(1f, 1f, 1f, 1f);
+        public Color color = Color.white;
     }
 }

@@ -26,7 +26,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : MonoBehaviour
     {
-        public Color color = new Color(1f, 1f, 1f, 1f);
+        public Color color = Color.white;
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }

@@ -102,8 +102,8 @@ public class ActorHealth : MonoBehaviour
         lastTimeHit = Time.time;
         lastAttacker = attacker;
 
-        int attackerId = attackerActor != null ? attackerActor.Team : -1;
-        HurtAction.Invoke(this, attacker, attackerId);
+        int attackerTeam = attackerActor != null ? attackerActor.Team : -1;
+        HurtAction.Invoke(this, attacker, attackerTeam);
         TookDamageAction.Invoke(amount);
         if (attackerActor != null)
         {
@@ -112,19 +112,19 @@ public class ActorHealth : MonoBehaviour
 
         if (CurrentHealth <= 0)
         {
-            Die(attacker, attackerActor, attackerId);
+            Die(attacker, attackerActor, attackerTeam);
         }
         return true;
     }
 
-    void Die(Transform attacker, ActorController attackerActor, int attackerId)
+    void Die(Transform attacker, ActorController attackerActor, int attackerTeam)
     {
         if (actorController != null)
         {
             actorController.actorState = ActorState.Dead;
         }
 
-        DeathAction.Invoke(this, attacker, attackerId);
+        DeathAction.Invoke(this, attacker, attackerTeam);
 
         if (attackerActor != null && attackerActor.actorAttack != null)
         {

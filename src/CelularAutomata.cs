@@ -79,7 +79,7 @@ public class CelularAutomata : MonoBehaviour
     /// <summary>
     /// The wall kind a solid cell has from its open sides (a door answers the wall it sits in):
     /// one open side is a straight wall, two that meet an outside corner, none but one open
-    /// diagonal an inside curve, none at all filled, anything else a column.
+    /// diagonal an inside curve, none otherwise filled, any other open sides a column.
     /// </summary>
     public TileTypes CheckForDirections(int x, int y)
     {

@@ -34,10 +34,10 @@ public class EditorTests
         {
             Run(editor, "wait 0.5", "click FloorBrush", "click FillButton", "wait 0.5", "click WallBrush", "click Rotation1Button", "click FillSidesButton", "wait 0.5");
             Run(editor, "set Room RoomName EditorTest", "call Room Save", "set Room JsonToLoad Levels/EditorTest");
-            Assert.Equal(24 * 24, Painted(room.floorSystem));
-            Assert.Equal(24 * 24 - 18 * 18, Painted(room.blockSystem, 1));
+            Assert.Equal(Scene.EditorRows * Scene.EditorColumns, Painted(room.floorSystem));
+            Assert.Equal(Scene.EditorRows * Scene.EditorColumns - 18 * 18, Painted(room.blockSystem, 1));
             Run(editor, "click UndoButton");
-            Assert.Equal(24 * 24, Painted(room.floorSystem));
+            Assert.Equal(Scene.EditorRows * Scene.EditorColumns, Painted(room.floorSystem));
             Assert.Equal(0, Painted(room.blockSystem));
 
             Transform camera = Camera.main.transform;
@@ -55,7 +55,7 @@ public class EditorTests
             Run(editor, "call Room Save");
             JSONObject saved = new JSONObject(File.ReadAllText(file));
             Assert.True(saved.HasField("brs") && saved.HasField("brsNs"));
-            Assert.Equal(24 * 24, saved["map"].Count);
+            Assert.Equal(Scene.EditorRows * Scene.EditorColumns, saved["map"].Count);
             Run(editor, "call Room Clear");
             Assert.Equal(0, Painted(room.floorSystem));
             Run(editor, "set Room JsonToLoad Levels/EditorTest", "call Room Load");

@@ -88,7 +88,7 @@ public class FaderManager : MonoBehaviour {
 
     public void SetLoading(int current, int max) {
         // Float division means a max of 0 gives infinity or NaN rather than throwing.
-        SetLoading((float)current / (float)max);
+        SetLoading((float)current / max);
     }
 
     public void SetLoading(float amount) {

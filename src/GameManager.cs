@@ -30,7 +30,7 @@ public sealed class GameManager : MonoBehaviour {
                 // shutting down, so no object is created during teardown or in the editor.
                 // Otherwise the getter can return null.
                 if (!_instance && !ResourcesManager.isShuttingDown && Application.isPlaying){
-                    GameObject _object = Instantiate(ResourcesManager.get.gameManager.gameObject) as GameObject;
+                    GameObject _object = Instantiate(ResourcesManager.get.gameManager.gameObject);
                     _object.name = "_GameManager";
                     _instance = _object.GetComponent<GameManager>();
                 }
@@ -256,7 +256,7 @@ public sealed class GameManager : MonoBehaviour {
 
         // The pause menu is created once on first use and then only shown or hidden.
         if (!ResourcesManager.isShuttingDown && Application.isPlaying && !pauseCamera) {
-            GameObject _object = Instantiate(ResourcesManager.get.pauseMenu.gameObject) as GameObject;
+            GameObject _object = Instantiate(ResourcesManager.get.pauseMenu.gameObject);
             _object.name = "_PauseCamera";
             pauseCamera = _object.GetComponent<MenuController>();
         }

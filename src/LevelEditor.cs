@@ -321,7 +321,7 @@ public class LevelEditor : MonoBehaviour
     /// </summary>
     int GetSymmetry(int mPosition, bool horizontal = false)
     {
-        int count = horizontal ? (int)_currentSystem.RowCount : (int)_currentSystem.ColumnCount;
+        int count = horizontal ? _currentSystem.RowCount : _currentSystem.ColumnCount;
 
         bool furtherLeft = false;
         if (mPosition < count / 2)

@@ -20,8 +20,8 @@ public sealed class OptionsMenu : MonoBehaviour
 		// Assigning value fires onValueChanged; this flag keeps loading the saved levels from
 		// pushing them back to FMOD.
 		ignoreChanges = true;
-		sfxSlider.value = (float)PlayerPrefs.GetInt("sfxvolume", 10);
-		musicSlider.value = (float)PlayerPrefs.GetInt("mvolume", 10);
+		sfxSlider.value = PlayerPrefs.GetInt("sfxvolume", 10);
+		musicSlider.value = PlayerPrefs.GetInt("mvolume", 10);
 		ignoreChanges = false;
 	}
 

@@ -36,7 +36,7 @@ public static class ObjectPool
         GameObject copy = TakeFromPool(prefab);
         if (copy == null)
         {
-            copy = Object.Instantiate(prefab, position, rotation) as GameObject;
+            copy = Object.Instantiate(prefab, position, rotation);
             if (copy == null) return null;
             prefabOf[copy] = prefab;
         }
@@ -67,7 +67,7 @@ public static class ObjectPool
     /// </summary>
     public static T Spawn<T>(this T prefab, Vector3 position, Quaternion rotation) where T : Component
     {
-        if ((Component)prefab == null) return null;
+        if (prefab == null) return null;
 
         GameObject copy = prefab.gameObject.Spawn(position, rotation);
         if (copy == null) return null;
@@ -77,7 +77,7 @@ public static class ObjectPool
 
     public static T Spawn<T>(this T prefab, Vector3 position) where T : Component
     {
-        if ((Component)prefab == null) return null;
+        if (prefab == null) return null;
         return prefab.Spawn(position, prefab.transform.rotation);
     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.IO;
 
 /// <summary>
 /// The host: builds the game scene (or, with "editor", the level editor's scene) and runs frames

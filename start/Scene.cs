@@ -20,7 +20,7 @@ public static partial class Scene
     {
         roots.Clear();
         prefabs = Root("Prefabs");
-        Camera camera = CameraRig();
+        CameraRig();
         ResourcesManager resources = Root("ResourcesManager").AddComponent<ResourcesManager>();
         resources.Languages = new[] { Resources.Load<TextAsset>("Languages/0_English"), Resources.Load<TextAsset>("Languages/1_Espanol") };
         resources.FaderManager = Fader();
@@ -34,7 +34,7 @@ public static partial class Scene
         canvas.gameplayCanvas = Child("GameplayCanvas", canvas.gameObject).AddComponent<CanvasGroup>();
         canvas.gameplayCanvas.alpha = 0;
         MenuManager menus = Root("MenuManager").AddComponent<MenuManager>();
-        Menus(menus, camera);
+        Menus(menus);
         Level(menus, game, resources);
         Enemies(menus.roomTileSystems.style);
         menus.roomTileSystems.style.AltarTile.GetComponent<EnemySpawner>().enemies = menus.roomTileSystems.style.EnemySpawner.GetComponent<EnemySpawner>().enemies;
@@ -161,7 +161,7 @@ public static partial class Scene
         return group;
     }
 
-    static void Menus(MenuManager menus, Camera camera)
+    static void Menus(MenuManager menus)
     {
         GameObject root = menus.gameObject;
         menus.MenuScene = Child("MenuScene", root);

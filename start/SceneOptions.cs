@@ -1,6 +1,5 @@
 using System.Globalization;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 

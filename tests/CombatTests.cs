@@ -26,7 +26,7 @@ public class CombatTests
 
         game.Execute("wait 3");
         Assert.True(stats.damageTakenEnemiesOnly > 0);
-        Assert.Equal(100 - (int)stats.damageTaken, player.actorHealth.CurrentHealth);
+        Assert.Equal(100 - stats.damageTaken, player.actorHealth.CurrentHealth);
 
         game.Execute("axis AimHorizontal " + side.x);
         game.Execute("axis AimVertical " + side.z);

@@ -24,7 +24,7 @@ public class GameOverTests
         Typed.Run(game, output, "hold Attack 1", "wait 1");
         KillPlayer();
         string screen = Typed.Run(game, output, "wait 3", "show");
-        Assert.Contains("StatsText: " + (int)PlayerStats.myPlayerStats.shotsFired + " | 0<size=-5>%</size> | 0 | 0 |", screen);
+        Assert.Contains("StatsText: " + PlayerStats.myPlayerStats.shotsFired + " | 0<size=-5>%</size> | 0 | 0 |", screen);
         Assert.Contains("ScoreText: <size=-6>Score:</size> <color=#FFB74B>0</color>", screen);
         Assert.Contains("menu GameOverMenu > SubmitScoreButton", screen);
 
@@ -92,7 +92,7 @@ public class GameOverTests
     [Fact]
     public void PauseIsRefusedWithoutALivePlayerWhileFadingOrTransitioning()
     {
-        Commands game = PlayTests.StartedGame(output);
+        PlayTests.StartedGame(output);
         GameManager.instance.gameState = GameState.Transitioning;
         GameManager.instance.Pause();
         Assert.Equal(GameState.Transitioning, GameManager.instance.gameState);

@@ -28,7 +28,7 @@ namespace UnityEngine
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
-            return Raycast(origin, direction, out RaycastHit hit, maxDistance, layerMask);
+            return Raycast(origin, direction, out _, maxDistance, layerMask);
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
@@ -50,7 +50,7 @@ namespace UnityEngine
 
         public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
         {
-            return Raycast(start, end - start, out RaycastHit hit, (end - start).magnitude, layerMask);
+            return Raycast(start, end - start, out _, (end - start).magnitude, layerMask);
         }
     }
 

@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Altars take the souls of enemies killed near them; once all are complete, the goal
-// door takes the player to a harder, new level.
+// Altars take the souls of enemies killed near them; once all are complete, the goal door takes the
+// player to a harder, new level.
 public class AltarTests
 {
     readonly StringWriter output = new StringWriter();

@@ -5,8 +5,8 @@ using Panda;
 using UnityEngine;
 using Xunit;
 
-// Spawners spawn enemies whose behaviour tree wakes when seen, then acquires, chases and
-// shoots the player; then the rules it rests on: vision, acquisition, navigation, the tree runner.
+// Spawners spawn enemies whose behaviour tree wakes when seen, then acquires, chases and shoots the
+// player; then the rules it rests on: vision, acquisition, navigation, the tree runner.
 public class EnemyTests
 {
     [Fact]

@@ -6,8 +6,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The options, the customize panel and the low-end path, then the
-// rules they rest on. Each test keeps its saved settings in a file of its own.
+// The options, the customize panel and the low-end path, then the rules they rest on. Each test
+// keeps its saved settings in a file of its own.
 public class OptionsTests : IDisposable
 {
     readonly StringWriter output = new StringWriter();

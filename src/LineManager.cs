@@ -245,8 +245,8 @@ public class LineManager : MonoBehaviour
                 // whose objects were removed.
                 if (transformLines[i] == null || transformLines[i].lineFrom == null || transformLines[i].lineTo == null)
                 {
-                    // The dead line leaves the surviving transform's index, and the destroyed
-                    // transform's key goes; its other lines are all dead and go in this loop too.
+                    // The dead line leaves the surviving transform's index, and each destroyed
+                    // transform's key goes; their other lines are all dead and go in this loop too.
                     if (transformLines[i] != null && transformLines[i].lineFrom != null && transformLinesDictionary.ContainsKey(transformLines[i].lineFrom))
                     {
                         transformLinesDictionary[transformLines[i].lineFrom].Remove(transformLines[i]);
@@ -257,7 +257,8 @@ public class LineManager : MonoBehaviour
                     }
                     if (transformLines[i] != null)
                     {
-                        transformLinesDictionary.Remove(transformLines[i].lineFrom == null ? transformLines[i].lineFrom : transformLines[i].lineTo);
+                        if (transformLines[i].lineFrom == null) transformLinesDictionary.Remove(transformLines[i].lineFrom);
+                        if (transformLines[i].lineTo == null) transformLinesDictionary.Remove(transformLines[i].lineTo);
                     }
                     transformLines.RemoveAt(i);
                 }

@@ -55,5 +55,12 @@ public class LineOverlayTests
         EngineHost.Frame();
         EngineHost.Frame();
         Assert.Empty(LineManager.transformLines);
+
+        LineManager.AddLine(ends[0], ends[1], Color.red);
+        Object.Destroy(ends[0].gameObject);
+        Object.Destroy(ends[1].gameObject);
+        EngineHost.Frame();
+        EngineHost.Frame();
+        Assert.Empty(LineManager.transformLinesDictionary);
     }
 }

@@ -467,18 +467,11 @@ public class RertNavigation : MonoBehaviour
         }
 
 
-        if (hitMaxLimit)
-        {
-            desiredVertex.Add(vertex[closestVertexPosition(destination)]);
-        }
-        else
-        {
-            desiredVertex.Add(vertex[vertex.Count - 1]);
-        }
-        
-        // The walk starts from the vertex chosen above. findEdgeOwnerId returns 0 for a missing
-        // key, so the walk always ends at the root.
+        // The path ends at the last vertex, or on give-up at the one nearest the destination, and
+        // the walk back starts there. findEdgeOwnerId returns 0 for a missing key, so the walk
+        // always ends at the root.
         int edgeId = hitMaxLimit ? closestVertexPosition(destination) : vertex.Count - 1;
+        desiredVertex.Add(vertex[edgeId]);
 
         bool doneEdge = false;
 
